@@ -1,0 +1,7 @@
+using Xamarin.Forms.Xaml;
+
+namespace SistemaComedor.Pages {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class PanelConsumoPage : Xamarin.Forms.ContentPage {
+	}
+}

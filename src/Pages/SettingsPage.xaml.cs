@@ -1,0 +1,75 @@
+using System;
+using SistemaComedor.Class.Api;
+using SistemaComedor.Class.Interfaces;
+using SistemaComedor.Pages.Popup;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SistemaComedor.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SettingsPage : ContentPage
+    {
+
+        public SettingsPage()
+        {
+            NavigationPage.SetHasNavigationBar(this, false);
+            
+            // Named controls exist only after InitializeComponent, so it must run before they are
+            // filled.
+            InitializeComponent();
+            this.inicializarComponentes();
+            guardarBtn.GestureRecognizers.Add(new TapGestureRecognizer()
+            {
+                Command = new Command(() =>
+                {
+                    // Whitespace-only input counts as empty; all four fields must be filled before
+                    // anything is saved.
+                    if (!txtdirecc.Text.Trim().Equals("") &&
+                    !txtuser.Text.Trim().Equals("") &&
+                    !txtpass.Text.Trim().Equals("") &&
+                    !txtbbdd.Text.Trim().Equals("")
+                    )
+                    {
+                        // Fields are trimmed before joining, so the reloaded values lose
+                        // surrounding whitespace.
+                        String connection = ($"{txtdirecc.Text.Trim()},{txtuser.Text.Trim()},{txtpass.Text.Trim()},{txtbbdd.Text.Trim()}");
+                        var encryptConnection = EncryptionHelper.Encrypt(connection);
+                        DependencyService.Get<IOpenAppService>().SaveConnection(encryptConnection);
+                        DependencyService.Get<IOpenAppService>().ToastMessage("Cadena de conexión guardada exitosamente!");
+                    }
+                    else
+                    {
+                        DependencyService.Get<IOpenAppService>().ToastMessage("Todos los campos son obligatorios");
+                    }
+                })
+            });
+        }
+
+        private void inicializarComponentes()
+        {
+            
+
+            String getRecord = DependencyService.Get<IOpenAppService>().GetConnection();
+            // An empty stored value means nothing was saved yet; the fields are then cleared.
+            if (!getRecord.Equals(""))
+            {
+                // The stored value is one comma-joined string of four parts in the order address,
+                // user, password, database, so the indices below depend on that order; any comma
+                // entered in a field shifts the split.
+                String[] split = EncryptionHelper.Decrypt(getRecord).Split(',');
+
+                txtdirecc.Text = split[0];
+                txtuser.Text = split[1];
+                txtpass.Text = split[2];
+                txtbbdd.Text = split[3];
+                return;
+            }
+
+            txtdirecc.Text = "";
+            txtuser.Text = "";
+            txtpass.Text = "";
+            txtbbdd.Text = "";
+        }
+    }
+}
