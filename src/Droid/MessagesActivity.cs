@@ -8,6 +8,7 @@ using SistemaComedor.Class.Interfaces;
 using Xamarin.Forms;
 using Application = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SistemaComedor.Droid.MessagesActivity))]
 namespace SistemaComedor.Droid
 {
     /// <summary>

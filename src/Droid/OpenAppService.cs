@@ -700,12 +700,13 @@ namespace SistemaComedor.Droid
             {
                 reader = new RandomAccessFile("/proc/stat", "r");
                 string line = reader.ReadLine();
-                // The fields are taken by position after splitting on single spaces, so every run
-                // of spaces in the line produces its own empty token and moves the indexes along.
+                // The fields are taken by position after splitting on single spaces: "cpu" is
+                // followed by two spaces, so toks[1] is empty, user, nice and system are toks[2] to
+                // toks[4], idle is toks[5] and iowait, irq and softirq are toks[6] to toks[8].
                 string[] toks = line.Split(" ");
 
-                long idle1 = Long.ParseLong(toks[4]);
-                long cpu1 = Long.ParseLong(toks[2]) + Long.ParseLong(toks[3]) + Long.ParseLong(toks[5])
+                long idle1 = Long.ParseLong(toks[5]);
+                long cpu1 = Long.ParseLong(toks[2]) + Long.ParseLong(toks[3]) + Long.ParseLong(toks[4])
                     + Long.ParseLong(toks[6]) + Long.ParseLong(toks[7]) + Long.ParseLong(toks[8]);
 
                 try
@@ -726,8 +727,8 @@ namespace SistemaComedor.Droid
 
                 toks = load.Split(" ");
 
-                long idle2 = Long.ParseLong(toks[4]);
-                long cpu2 = Long.ParseLong(toks[2]) + Long.ParseLong(toks[3]) + Long.ParseLong(toks[5])
+                long idle2 = Long.ParseLong(toks[5]);
+                long cpu2 = Long.ParseLong(toks[2]) + Long.ParseLong(toks[3]) + Long.ParseLong(toks[4])
                     + Long.ParseLong(toks[6]) + Long.ParseLong(toks[7]) + Long.ParseLong(toks[8]);
 
                 // Computes the busy share of CPU time between the two reads as busy delta over

@@ -15,6 +15,19 @@ namespace SistemaComedor.Droid {
             }
         }
         
+        public partial class Layout {
+            
+            // aapt resource value: 0x7f0c0000
+            public const int activity_splash = 2131492864;
+            
+            static Layout() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Layout() {
+            }
+        }
+        
         public partial class Xml {
             
             // aapt resource value: 0x7f110000

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Net.Http;
-using SistemaComedor.Entities;
-using SistemaComedor.Helpers;
-using SistemaComedor.ViewModel;
 using SistemaComedor.Pages.CustomViews;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
@@ -160,7 +157,7 @@ namespace SistemaComedor.Pages
                 SelectionMode = ListViewSelectionMode.None,
                 IsVisible = false,
                 Style = rowHeightStyle,
-                ItemTemplate = new DataTemplate(LoadDataTemplate)
+                ItemTemplate = CrearPlantillaOpcion()
             };
             listViewCalificacionesText.ItemTapped += ListView_Selected;
             var listRow = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, Style = spacing2 };
@@ -339,7 +336,7 @@ namespace SistemaComedor.Pages
         /// </summary>
         protected override void OnBackgroundClicked()
         {
-            this.CloseDialog();
+            this.CloseDialog.Execute(null);
             base.OnBackgroundClicked();
 
         }

@@ -22,6 +22,7 @@ namespace SistemaComedor.Pages
             //se agregan las paginas de configuracion
             configurePage = new ConfiguracionPage();
             ConfigFuncionalPage generalConfig = new ConfigFuncionalPage();
+            SettingsPage databaseConfig = new SettingsPage();
 
             NavigationPage navConexionP = new NavigationPage(configurePage)
             {
@@ -33,8 +34,14 @@ namespace SistemaComedor.Pages
                 Title = "Aplicación",
             };
 
+            NavigationPage navBaseDatosP = new NavigationPage(databaseConfig)
+            {
+                Title = "Base de datos",
+            };
+
             this.Children.Add(navConexionP);
             this.Children.Add(navAppP);
+            this.Children.Add(navBaseDatosP);
 
             // Header back icon: leaves only after checking the connection tab for unsaved changes,
             // since the built-in back button is hidden.

@@ -5,19 +5,27 @@ using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
-using SistemaComedor.Models;
-using SistemaComedor.Models.Class_de_apoyo_para_los_ckickbox_Settings;
 using SistemaComedor.Pages.CustomViews;
-using SistemaComedor.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.StyleSheets;
 using Xamarin.Forms.Xaml;
 
 namespace SistemaComedor.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListaMenu : PopupPage
     {
+        private Label btnCerrar;
+        private Label stklMensaje;
+        private Label titleHeader;
+        private ListView listViewCompuesta;
+        private Label titleNoAut;
+        private Label time;
+        private RoundedCornerView btnEnviarConsumo;
+        private Label lblenviar;
+        private Label Iconenviar;
+        private ActivityIndicator loadingEnviar;
+        private RoundedCornerView btnCancelar;
+
         /// <summary>
         /// Popup dialog for choosing a meal option; tapping the close icon or cancel runs the bound
         /// CloseDialog command.
@@ -396,11 +404,7 @@ namespace SistemaComedor.Pages
                 HorizontalOptions = LayoutOptions.Center
             };
 
-            var itemTemplateLoader = new ItemTemplateLoader();
-            var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
-            itemTemplateLoader.parentValues = new object[] { itemTemplate, listViewCompuesta, listRow, dialogContent, frame, frameContainer, rootLayout, this };
-            itemTemplateLoader.root = this;
-            listViewCompuesta.ItemTemplate = itemTemplate;
+            listViewCompuesta.ItemTemplate = CreateOpcionTemplate();
 
             listRow.Children.Add(listViewCompuesta);
             noAuthorizedContainer.Children.Add(titleNoAut);

@@ -159,14 +159,7 @@ namespace SistemaComedor.Pages
                 Style = (Style)resources["RowHeightStyle"]
             };
             listViewMotivoText.ItemTapped += ListView_Selected;
-            var itemTemplate = new DataTemplate();
-            var templateLoader = new MotivoTemplateLoader
-            {
-                parentValues = new object[] { itemTemplate, listViewMotivoText, listLayout, dialogLayout, dialogFrame, centerLayout, rootLayout, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
-            listViewMotivoText.ItemTemplate = itemTemplate;
+            listViewMotivoText.ItemTemplate = new DataTemplate(CreateMotivoCell);
             listLayout.Children.Add(listViewMotivoText);
             dialogLayout.Children.Add(listLayout);
 

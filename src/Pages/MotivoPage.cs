@@ -9,9 +9,18 @@ using Xamarin.Forms.Internals;
 namespace SistemaComedor.Pages
 {
 	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("C:\\Users\\devuser\\Documents\\StylesConsumo\\SistemaComedor\\SistemaComedor\\SistemaComedor\\Pages\\MotivoPage.xaml")]
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class MotivoPage : global::Rg.Plugins.Popup.Pages.PopupPage
 	{
+		private global::Xamarin.Forms.Label btnCerrar;
+		private global::Xamarin.Forms.Label stklMensaje;
+		private global::Xamarin.Forms.ListView listViewMotivoText;
+		private global::Xamarin.Forms.Label timeCalif;
+		private global::SistemaComedor.Pages.CustomViews.RoundedCornerView btnCalificarmot;
+		private global::Xamarin.Forms.Label lblcalificarmot;
+		private global::Xamarin.Forms.Label Iconcalificarmot;
+		private global::Xamarin.Forms.ActivityIndicator loadingCalificarmot;
+		private global::SistemaComedor.Pages.CustomViews.RoundedCornerView btnCancelar;
+
 		private void __InitComponentRuntime()
 		{
 			global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(MotivoPage));

@@ -8,7 +8,6 @@ namespace SistemaComedor.Pages
     using Xamarin.Forms.Xaml;
     using SistemaComedor.Class;
     using Newtonsoft.Json;
-    using SistemaComedor.Class.Services;
     using System.Threading;
     using System.Net.Http;
 	using System.Collections.ObjectModel;

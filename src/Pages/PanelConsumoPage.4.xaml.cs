@@ -4,10 +4,6 @@ using FFImageLoading.Work;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using SistemaComedor.Class.Interfaces;
-using SistemaComedor.Controles;
-using SistemaComedor.Entidades.admin;
-using SistemaComedor.Entidades.Alumnos;
-using SistemaComedor.Entidades.Consumo;
 using System;
 using System.Net;
 using Xamarin.Forms;
@@ -16,11 +12,8 @@ using SistemaComedor.Class;
 
 namespace SistemaComedor.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PanelConsumoPage : ContentPage
     {
-        public bool isConfigpage;
-
         /// <summary>
         /// Builds a vertical gradient from the top (0,0) to the bottom (0,1). The meal colour holds
         /// up to 10% of the height, then blends into a pale tone that is fully reached at 90%. The

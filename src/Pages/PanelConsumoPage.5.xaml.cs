@@ -1,19 +1,15 @@
 using FFImageLoading.Forms;
 using System;
-using SistemaComedor.PopUp;
-using SistemaComedor.PopUp.Attendance;
 using System.Windows.Input;
 using Rg.Plugins.Popup.Services;
 
 using SistemaComedor.Pages.CustomViews;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static SistemaComedor.Pages.CustomViews.RoundedCornerView;
 
 namespace SistemaComedor.Pages
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PanelConsumoPage : ContentPage
     {
         /// <summary>
@@ -162,6 +158,10 @@ namespace SistemaComedor.Pages
             };
             Grid.SetRow(menuIcon, 0);
             Grid.SetColumn(menuIcon, 0);
+            // The admin exit sits behind this transparent icon and the password.
+            var exitTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+            exitTap.Tapped += BtnSalir_Clicked;
+            menuIcon.GestureRecognizers.Add(exitTap);
             navBarView.Children.Add(menuIcon);
 
             subtitle = new Label

@@ -11,7 +11,7 @@ namespace SistemaComedor.Pages
         /// Builds a fresh view tree on each call, so each row gets its own controls and its own
         /// Clicked subscription. The result is a ViewCell.
         /// </summary>
-        object LoadDataTemplate()
+        object CreateCalificacionConsumCell()
         {
             var imagen = new CachedImage()
             {
@@ -141,6 +141,87 @@ namespace SistemaComedor.Pages
 
             // The contenedor wrapper gives the row its margin and rounded style around the
             // horizontal photo and detail layout.
+            return new ViewCell() { View = contenedor };
+        }
+
+        /// <summary>
+        /// Menu-choice row (mode "0"): photo, name and the chosen menu, or the button that opens
+        /// the options for the row's item while none is chosen.
+        /// </summary>
+        object CreateAsistenciaEmplCell()
+        {
+            var imagen = new CachedImage()
+            {
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center,
+                Aspect = Aspect.AspectFit,
+                Style = (Style)GetStaticResource("ImageList")
+            };
+            imagen.SetBinding(CachedImage.SourceProperty, new Binding("identificacion", converter: (IValueConverter)GetStaticResource("byteToImageConverter")));
+            imagen.Transformations.Add(new RoundedTransformation() { Radius = 20, CropHeightRatio = 0, CropWidthRatio = 0 });
+
+            var lblNombre = new Label()
+            {
+                HorizontalOptions = LayoutOptions.Fill,
+                VerticalTextAlignment = TextAlignment.Center,
+                FontFamily = "montserratregular",
+                Style = (Style)GetStaticResource("LabelsListas")
+            };
+            lblNombre.SetBinding(Label.TextProperty, "nombreComplete");
+
+            var lblMenu = new Label()
+            {
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalTextAlignment = TextAlignment.Center,
+                Style = (Style)GetStaticResource("LabelsListas"),
+                FontFamily = "montserratregular"
+            };
+            lblMenu.SetBinding(Label.TextProperty, new Binding("menu_seleccionado", converter: (IValueConverter)GetStaticResource("showItemToItemConverter")));
+            lblMenu.SetBinding(VisualElement.IsVisibleProperty, new Binding("menu_seleccionado", converter: (IValueConverter)GetStaticResource("showToMenuConverter")));
+            lblMenu.SetBinding(Label.TextColorProperty, new Binding("menu_seleccionado", converter: (IValueConverter)GetStaticResource("showToMenuColorTextConverter")));
+
+            var btnMenu = new Button()
+            {
+                StyleId = "btnSinOpcion",
+                Margin = new Thickness(10, 5),
+                Padding = new Thickness(10, 5),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                CornerRadius = 10,
+                Text = "Escoger menú"
+            };
+            btnMenu.SetBinding(Button.CommandParameterProperty, ".");
+            btnMenu.SetBinding(VisualElement.IsVisibleProperty, new Binding("menu_seleccionado", converter: (IValueConverter)GetStaticResource("showToButtonConverter")));
+            btnMenu.Clicked += BtnSinOpcion_Clicked;
+            btnMenu.Style = (Style)GetStaticResource("BtnsListas");
+            btnMenu.FontFamily = "montserratsemibold";
+
+            var detalleLayout = new StackLayout()
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.Center,
+                Padding = new Thickness(0, 0, 20, 0)
+            };
+            detalleLayout.Children.Add(lblNombre);
+            detalleLayout.Children.Add(new BoxView() { HeightRequest = 1, Color = Color.White });
+            detalleLayout.Children.Add(lblMenu);
+            detalleLayout.Children.Add(btnMenu);
+
+            var filaLayout = new StackLayout()
+            {
+                Orientation = StackOrientation.Horizontal,
+                Padding = new Thickness(0, 10)
+            };
+            filaLayout.SetBinding(VisualElement.BackgroundProperty, new Binding("menu_seleccionado", converter: (IValueConverter)GetStaticResource("showToMenuColorConverter")));
+            filaLayout.Children.Add(imagen);
+            filaLayout.Children.Add(detalleLayout);
+
+            var contenedor = new RoundedCornerView()
+            {
+                HorizontalOptions = LayoutOptions.Fill,
+                Margin = new Thickness(5),
+                Style = (Style)GetStaticResource("RoundedList")
+            };
+            contenedor.Children.Add(filaLayout);
             return new ViewCell() { View = contenedor };
         }
 

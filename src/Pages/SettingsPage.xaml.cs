@@ -1,7 +1,6 @@
 using System;
 using SistemaComedor.Class.Api;
 using SistemaComedor.Class.Interfaces;
-using SistemaComedor.Pages.Popup;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

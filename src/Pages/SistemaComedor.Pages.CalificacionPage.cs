@@ -18,7 +18,6 @@ namespace SistemaComedor.Pages
     /// </summary>
 
     [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("C:\\Users\\devuser\\Documents\\StylesConsumo\\SistemaComedor\\SistemaComedor\\SistemaComedor\\Pages\\CalificacionPage.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class CalificacionPage : global::Rg.Plugins.Popup.Pages.PopupPage
     {
         readonly System.Action<ItemCalificacion> setResultAction;

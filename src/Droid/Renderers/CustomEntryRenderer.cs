@@ -5,6 +5,7 @@ using Android.Util;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(SistemaComedor.Pages.CustomViews.CustomEntry), typeof(SistemaComedor.Droid.Renderers.CustomEntryRenderer))]
 namespace SistemaComedor.Droid.Renderers
 {
     /// <summary>

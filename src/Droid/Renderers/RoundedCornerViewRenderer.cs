@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using static Android.Graphics.Path;
 
+[assembly: ExportRenderer(typeof(SistemaComedor.Pages.CustomViews.RoundedCornerView), typeof(SistemaComedor.Droid.Renderers.RoundedCornerViewRenderer))]
 namespace SistemaComedor.Droid.Renderers
 {
     public class RoundedCornerViewRenderer : ViewRenderer

@@ -13,6 +13,17 @@ namespace SistemaComedor.Pages.Dialogs
 {
     public partial class DialogEntregaPlatoPage : PopupPage
     {
+        private TapGestureRecognizer clicCloseDialog;
+        private Label btnCerrar;
+        private Label time;
+        private Label lblconfirmar;
+        private Label Iconconfirmar;
+        private ActivityIndicator loadingConfirmar;
+        private TapGestureRecognizer clicConfirmar;
+        private RoundedCornerView btnConfirmarConsumo;
+        private TapGestureRecognizer clicCancelDialog;
+        private RoundedCornerView btnCancelar;
+
         /// <summary>
         /// Builds the popup in code; OnIdiom values are cast to double when each Style is built, so
         /// the sizes are fixed at that point.

@@ -1,0 +1,72 @@
+// Stand-in for Android.App (Mono.Android): activities started on the DeviceHost looper, the
+// Application context, and the system services the app asks for (memory from /proc/meminfo).
+using System;
+using System.IO;
+using System.Linq;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Icon { get; set; }
+        public string Theme { get; set; }
+        public bool MainLauncher { get; set; }
+        public ConfigChanges ConfigurationChanges { get; set; }
+        public ScreenOrientation ScreenOrientation { get; set; }
+    }
+
+    public class Application : Context
+    {
+        public static global::Android.Content.Context Context => DeviceHost.App;
+    }
+
+    public class Activity : Context
+    {
+        int contentView;
+
+        internal void PerformCreate() => OnCreate(null);
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        // Nothing is inflated: the layout id is only kept.
+        public void SetContentView(int layoutResID) => contentView = layoutResID;
+        public void Finish() => DeviceHost.Finish(this);
+        public void FinishAffinity() => DeviceHost.FinishAll();
+    }
+
+    public class ActivityManager : Java.Lang.Object
+    {
+        public class MemoryInfo : Java.Lang.Object
+        {
+            public long AvailMem { get; set; }
+        }
+
+        public void GetMemoryInfo(MemoryInfo outInfo)
+        {
+            var line = File.ReadLines("/proc/meminfo").First(l => l.StartsWith("MemAvailable:"));
+            outInfo.AvailMem = long.Parse(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]) * 1024;
+        }
+    }
+
+    public enum AlarmType { Rtc = 1 }
+
+    [Flags]
+    public enum PendingIntentFlags { CancelCurrent = 0x10000000 }
+
+    public sealed class PendingIntent : Java.Lang.Object
+    {
+        internal Intent Intent;
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) =>
+            new PendingIntent { Intent = intent };
+    }
+
+    public class AlarmManager : Java.Lang.Object
+    {
+        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) =>
+            DeviceHost.SetAlarm(operation.Intent, triggerAtMillis - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+    }
+}
