@@ -10,3 +10,6 @@ server=$!
 trap 'kill $server 2>/dev/null' EXIT
 sleep 1
 dotnet host/bin/Debug/net10.0/SistemaComedor.Host.dll "$@"
+# The app restarts itself as a new host process (after saving its configuration, or every 1000
+# polls): the stand-in stays up while one runs.
+while pgrep -f "SistemaComedor.Host.dll" >/dev/null; do sleep 1; done
