@@ -29,6 +29,7 @@ namespace SistemaComedor.Tests
         public CanteenServer Server { get; }
         public bool? KilledWithRestart { get; private set; }
         readonly StringWriter output = new StringWriter();
+        readonly TextWriter writer;
 
         /// <summary>
         /// Lunch time today (the stand-in's "Almuerzo" period of EMPRESA1).
@@ -38,6 +39,7 @@ namespace SistemaComedor.Tests
         Kiosk(CanteenServer server)
         {
             Server = server;
+            writer = TextWriter.Synchronized(output);
         }
 
         /// <summary>
@@ -47,9 +49,15 @@ namespace SistemaComedor.Tests
         public static Kiosk Start(string mode = "0", bool configured = true, bool splashSeen = true, bool launch = true, DateTime? clock = null, params (string Key, string Value)[] prefs)
         {
             StopPrevious();
-            if (Directory.Exists(Folder))
-                Directory.Delete(Folder, true);
+            // The previous kiosk's last poll may still be writing there.
+            for (int i = 0; Directory.Exists(Folder); i++)
+            {
+                try { Directory.Delete(Folder, true); }
+                catch (IOException) when (i < 40) { Thread.Sleep(50); }
+            }
             DeviceHost.Boot(Folder);
+            // The app keeps its services, and their folders, for the whole process.
+            Android.App.Application.Context.GetExternalFilesDir("");
             MainActivity.Instance = null;
 
             var server = CanteenServer.Start(0, Path.Combine(AppContext.BaseDirectory, "data.json"));
@@ -57,7 +65,7 @@ namespace SistemaComedor.Tests
             var at = clock ?? Lunch;
             server.Clock = () => at;
             var kiosk = new Kiosk(server);
-            Console.SetOut(TextWriter.Synchronized(kiosk.output));
+            Console.SetOut(kiosk.writer);
             DeviceHost.OnKillProcess = restart => kiosk.KilledWithRestart = restart;
             current = kiosk;
 
@@ -101,7 +109,7 @@ namespace SistemaComedor.Tests
             }
             foreach (var popup in PopupNavigation.Instance.PopupStack.ToList())
             {
-                (Field<object>(popup, "timerEspera") as IDisposable)?.Dispose();
+                (popup.GetType().GetField("timerEspera", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(popup) as IDisposable)?.Dispose();
                 current.Ui(() => PopupNavigation.Instance.RemovePageAsync(popup));
             }
             Xamarin.Forms.Forms.PendingAlerts.Clear();
@@ -115,7 +123,10 @@ namespace SistemaComedor.Tests
             Console.SetOut(ConsoleOut);
         }
 
-        public string Output => output.ToString();
+        public string Output
+        {
+            get { lock (writer) return output.ToString(); }
+        }
 
         public void Pref(string key, string value)
         {

@@ -179,34 +179,22 @@ namespace SistemaComedor
     /// <summary>
     /// The rating button shows while the meal has not been rated.
     /// </summary>
-    public class ShowToButtonCalificacionConverter : OneWayConverter
+    public class ShowToButtonCalificacionConverter : ShowToButtonConverter
     {
-        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return !HasText(value);
-        }
     }
 
     /// <summary>
     /// Row background: green once rated, grey before.
     /// </summary>
-    public class ShowToCalificacionColorConverter : OneWayConverter
+    public class ShowToCalificacionColorConverter : ShowToMenuColorConverter
     {
-        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return new SolidColorBrush(HasText(value) ? Color.FromHex("#d7e3bd") : Color.FromHex("#e4e4e5"));
-        }
     }
 
     /// <summary>
     /// Text colour of a rated row.
     /// </summary>
-    public class ShowToCalificacionTextColorConverter : OneWayConverter
+    public class ShowToCalificacionTextColorConverter : ShowToMenuColorTextConverter
     {
-        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return HasText(value) ? Color.FromHex("#57585A") : Color.FromRgb(35, 31, 32);
-        }
     }
 
     /// <summary>

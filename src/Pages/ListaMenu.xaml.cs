@@ -380,6 +380,7 @@ namespace SistemaComedor.Pages
                         btnCerrar.IsEnabled = true;
                         btnCancelar.IsEnabled = true;
                         listViewCompuesta.IsEnabled = true;
+                        itemselectedPlato = null;
 
                         foreach (var v in optionsMenuView)
                         {
@@ -414,6 +415,7 @@ namespace SistemaComedor.Pages
                 btnCerrar.IsEnabled = true;
                 btnCancelar.IsEnabled = true;
                 listViewCompuesta.IsEnabled = true;
+                itemselectedPlato = null;
 
                 foreach (var v in optionsMenuView)
                 {

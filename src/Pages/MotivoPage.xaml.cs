@@ -339,6 +339,7 @@ namespace SistemaComedor.Pages
                         btnCerrar.IsEnabled = true;
                         btnCancelar.IsEnabled = true;
                         listViewMotivoText.IsEnabled = true;
+                        itemMotivoSelected = null;
 
                         foreach (MotivoConsumoClass mot in motivosPage)
                         {
@@ -374,6 +375,7 @@ namespace SistemaComedor.Pages
                 btnCerrar.IsEnabled = true;
                 btnCancelar.IsEnabled = true;
                 listViewMotivoText.IsEnabled = true;
+                itemMotivoSelected = null;
 
                 foreach (MotivoConsumoClass mot in motivosPage)
                 {

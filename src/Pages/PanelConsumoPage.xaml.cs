@@ -356,8 +356,13 @@ namespace SistemaComedor.Pages
 
             } else if (DependencyService.Get<IOpenAppService>().GetFirstConfig().Equals(""))
             {
-                isConfigpage = true;
-                await Navigation.PushAsync(new ConfiguracionTabs());
+                // The constructor may still be running here: the tabs are pushed once this page
+                // stands in the navigation page.
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    isConfigpage = true;
+                    await Navigation.PushAsync(new ConfiguracionTabs());
+                });
                 DependencyService.Get<IOpenAppService>().ToastMessage("Realice la configuración del dispositivo.");
                 ImprimirLogs("Realice la configuración del dispositivo.");
 
@@ -428,9 +433,6 @@ namespace SistemaComedor.Pages
                 Console.WriteLine("SistemaComedor {0}", "Consulta a VerificarMarcacionConsumoMenu");
                 try
                 {
-                    repeticion++;
-                    // repeticion counts every attempt that reaches this point, whether or not a
-                    // request is made.
                     bool conectado = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
 
                     // With Wi-Fi off, the request is skipped and the timer is re-armed, so the

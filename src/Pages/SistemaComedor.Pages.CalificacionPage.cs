@@ -354,6 +354,7 @@ namespace SistemaComedor.Pages
                             btnCerrar.IsEnabled = true;
                             btnCancelar.IsEnabled = true;
                             listViewCalificacionesText.IsEnabled = true;
+                            itemCalificacionSelected = null;
                             // On failure all options are cleared and the list is re-enabled, so
                             // the employee can pick again and retry.
                             foreach (ItemCalificacion iten in ListCalification)
@@ -386,6 +387,7 @@ namespace SistemaComedor.Pages
                     btnCerrar.IsEnabled = true;
                     btnCancelar.IsEnabled = true;
                     listViewCalificacionesText.IsEnabled = true;
+                    itemCalificacionSelected = null;
                     foreach (ItemCalificacion iten in ListCalification)
                     {
                         iten.Selected = false;

@@ -66,7 +66,8 @@ namespace Xamarin.Forms
         public string RuntimePlatform => Device.Android;
         public void BeginInvokeOnMainThread(Action action) => DeviceHost.Post(action);
         public Ticker CreateTicker() => new LooperTicker();
-        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+        // Xamarin.Forms.Xaml (the style sheet loader's home) may not be loaded yet when Forms first asks.
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies().Append(typeof(Xamarin.Forms.Xaml.Extensions).Assembly).Distinct().ToArray();
         public string GetHash(string input) => GetMD5Hash(input);
         public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
         public Color GetNamedColor(string name) => Color.Default;
