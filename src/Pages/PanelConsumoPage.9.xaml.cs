@@ -13,18 +13,7 @@ namespace SistemaComedor.Pages
         /// </summary>
         object CreateCalificacionConsumCell()
         {
-            var imagen = new CachedImage()
-            {
-                HorizontalOptions = LayoutOptions.Center,
-                VerticalOptions = LayoutOptions.Center,
-                Aspect = Aspect.AspectFit,
-                Style = (Style)GetStaticResource("ImageList")
-            };
-            // The converter turns the bound identificacion value into the image source. A null or
-            // unconvertible value depends on what that converter returns.
-            imagen.SetBinding(CachedImage.SourceProperty, new Binding("identificacion", converter: (IValueConverter)GetStaticResource("byteToImageConverter")));
-            // The photo is drawn with rounded corners of radius 20.
-            imagen.Transformations.Add(new RoundedTransformation() { Radius = 20, CropHeightRatio = 0, CropWidthRatio = 0 });
+            var imagen = CreateFotoFila();
 
             var lblIcono = new Label()
             {
@@ -150,15 +139,7 @@ namespace SistemaComedor.Pages
         /// </summary>
         object CreateAsistenciaEmplCell()
         {
-            var imagen = new CachedImage()
-            {
-                HorizontalOptions = LayoutOptions.Center,
-                VerticalOptions = LayoutOptions.Center,
-                Aspect = Aspect.AspectFit,
-                Style = (Style)GetStaticResource("ImageList")
-            };
-            imagen.SetBinding(CachedImage.SourceProperty, new Binding("identificacion", converter: (IValueConverter)GetStaticResource("byteToImageConverter")));
-            imagen.Transformations.Add(new RoundedTransformation() { Radius = 20, CropHeightRatio = 0, CropWidthRatio = 0 });
+            var imagen = CreateFotoFila();
 
             var lblNombre = new Label()
             {
@@ -223,6 +204,26 @@ namespace SistemaComedor.Pages
             };
             contenedor.Children.Add(filaLayout);
             return new ViewCell() { View = contenedor };
+        }
+
+        /// <summary>
+        /// The row's photo, shared by the rating and menu-choice rows.
+        /// </summary>
+        CachedImage CreateFotoFila()
+        {
+            var imagen = new CachedImage()
+            {
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center,
+                Aspect = Aspect.AspectFit,
+                Style = (Style)GetStaticResource("ImageList")
+            };
+            // The converter turns the bound identificacion value into the image source. A null or
+            // unconvertible value depends on what that converter returns.
+            imagen.SetBinding(CachedImage.SourceProperty, new Binding("identificacion", converter: (IValueConverter)GetStaticResource("byteToImageConverter")));
+            // The photo is drawn with rounded corners of radius 20.
+            imagen.Transformations.Add(new RoundedTransformation() { Radius = 20, CropHeightRatio = 0, CropWidthRatio = 0 });
+            return imagen;
         }
 
         object GetStaticResource(string key)
