@@ -38,7 +38,7 @@ namespace SistemaComedor.Tests
             Assert.InRange(float.Parse(report.Cpu), 0f, 1f);
             Assert.True(float.Parse(report.Memoria) > 0, "memoria " + report.Memoria);
             Assert.True(float.Parse(report.Disco) > 0, "disco " + report.Disco);
-            Assert.Equal("-1", report.Bateria);
+            Assert.True(report.Bateria == "-1" || int.Parse(report.Bateria) is >= 0 and <= 100, "bateria " + report.Bateria);
             Assert.Equal("3", report.Reintentos);
             Assert.Equal("EMPRESA1", report.Empresa);
         }

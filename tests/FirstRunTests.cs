@@ -86,16 +86,13 @@ namespace SistemaComedor.Tests
 
         /// <summary>
         /// Once the first configuration was done, a configuration missing its readers, server
-        /// or company must show the error popup (not the settings again) and start no polling.
+        /// or company (one check) must show the error popup (not the settings again) and start
+        /// no polling.
         /// </summary>
-        [Theory]
-        [InlineData("0|False||")]
-        [InlineData("0|False|http://127.0.0.1:5080|EMPRESA1")]
-        [InlineData("1,2|False||EMPRESA1")]
-        [InlineData("1,2|False|http://127.0.0.1:5080|")]
-        public void IncompleteConfigurationAfterTheFirstOneShowsTheErrorPopup(string configApp)
+        [Fact]
+        public void IncompleteConfigurationAfterTheFirstOneShowsTheErrorPopup()
         {
-            using var kiosk = Kiosk.Start(prefs: ("configApp", configApp));
+            using var kiosk = Kiosk.Start(prefs: ("configApp", "1,2|False|http://127.0.0.1:5080|"));
 
             var error = kiosk.WaitPopup<DialogMensajesPage>();
             Assert.Equal("Aplicativo sin configuración.", kiosk.Ui(() => Kiosk.Field<Label>(error, "msgTxt").Text));

@@ -36,6 +36,22 @@ namespace SistemaComedor.Tests
         /// </summary>
         public static DateTime Lunch => DateTime.Today.AddHours(12).AddMinutes(30);
 
+        // The device folder goes when the test run ends.
+        static Kiosk() => AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+        {
+            try { DeleteFolder(10); } catch (IOException) { }
+        };
+
+        static void DeleteFolder(int tries)
+        {
+            // The previous kiosk's last poll may still be writing there.
+            for (int i = 0; Directory.Exists(Folder); i++)
+            {
+                try { Directory.Delete(Folder, true); }
+                catch (IOException) when (i < tries) { Thread.Sleep(50); }
+            }
+        }
+
         Kiosk(CanteenServer server)
         {
             Server = server;
@@ -49,12 +65,7 @@ namespace SistemaComedor.Tests
         public static Kiosk Start(string mode = "0", bool configured = true, bool splashSeen = true, bool launch = true, DateTime? clock = null, params (string Key, string Value)[] prefs)
         {
             StopPrevious();
-            // The previous kiosk's last poll may still be writing there.
-            for (int i = 0; Directory.Exists(Folder); i++)
-            {
-                try { Directory.Delete(Folder, true); }
-                catch (IOException) when (i < 40) { Thread.Sleep(50); }
-            }
+            DeleteFolder(40);
             DeviceHost.Boot(Folder);
             // The app keeps its services, and their folders, for the whole process.
             Android.App.Application.Context.GetExternalFilesDir("");
@@ -110,7 +121,7 @@ namespace SistemaComedor.Tests
             foreach (var popup in PopupNavigation.Instance.PopupStack.ToList())
             {
                 (popup.GetType().GetField("timerEspera", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(popup) as IDisposable)?.Dispose();
-                current.Ui(() => PopupNavigation.Instance.RemovePageAsync(popup));
+                current.Ui(() => PopupNavigation.Instance.PopAsync());
             }
             Xamarin.Forms.Forms.PendingAlerts.Clear();
             Xamarin.Forms.Forms.PendingActionSheets.Clear();

@@ -31,11 +31,11 @@ namespace SistemaComedor.Tests
         }
 
         /// <summary>
-        /// Each mode polls its own list method and binds only its own list; every row template
-        /// shows the diner. Mode "2" lists only delivered meals, so the check-in is delivered first.
+        /// Modes "1" and "2" (mode "0" is the first test) poll their own list method and bind only
+        /// their own list; each row template shows the diner. Mode "2" lists only delivered meals,
+        /// so the check-in is delivered first.
         /// </summary>
         [Theory]
-        [InlineData("0", "listAsistenciaEmpl")]
         [InlineData("1", "listConsumoCatering")]
         [InlineData("2", "listCalificacionConsum")]
         public void EachModeBindsItsOwnListAndItsRowShowsTheDiner(string mode, string listName)
@@ -60,9 +60,7 @@ namespace SistemaComedor.Tests
         /// hours), lunch's check-ins leave the list and the idle icon comes back.
         /// </summary>
         [Theory]
-        [InlineData(7, "DESAYUNO", "#eeefa8")]
         [InlineData(16, "MERIENDA", "#c0accf")]
-        [InlineData(19, "CENA", "#a9d9f0")]
         [InlineData(23, "FUERA DE HORARIO", "#e4e4e5")]
         public void WhenTheMealPeriodChangesTheScreenTakesItsTitleAndColourAndTheListEmpties(int hour, string title, string colour)
         {

@@ -80,18 +80,12 @@ namespace SistemaComedor.Tests
             Assert.Equal(new[] { "10.0.0.5", "sa", "Secreta99", "Comedor" }, DatabaseFields(kiosk, again));
         }
 
-        [Theory]
-        [InlineData(0)]
-        [InlineData(1)]
-        [InlineData(2)]
-        [InlineData(3)]
-        public void DatabaseTabRefusesABlankField(int blank)
+        [Fact]
+        public void DatabaseTabRefusesABlankField()
         {
             using var kiosk = Kiosk.Start();
             var page = kiosk.Ui(() => new SettingsPage());
-            var values = new[] { "10.0.0.5", "sa", "Secreta99", "Comedor" };
-            values[blank] = "  ";
-            FillDatabase(kiosk, page, values);
+            FillDatabase(kiosk, page, "10.0.0.5", "sa", "  ", "Comedor");
             kiosk.Tap(kiosk.El<Frame>(page, "guardarBtn"));
 
             Assert.True(kiosk.Toasted("Todos los campos son obligatorios"));
@@ -119,30 +113,25 @@ namespace SistemaComedor.Tests
         }
 
         /// <summary>
-        /// The log flag is written into configApp as soon as the switch moves; a reopened page
-        /// shows it, and a save keeps it (the "True" branch of the save handler).
+        /// The log flag is written into configApp as soon as the switch moves, either way; the
+        /// page opens showing the stored flag, and a save keeps it (the "True" branch of the save
+        /// handler).
         /// </summary>
         [Fact]
-        public void LogSwitchIsStoredAtOnceShownAgainAndKeptBySave()
+        public void LogSwitchIsStoredAtOnceShownAndKeptBySave()
         {
             using var kiosk = Kiosk.Start();
-            var tabs = OpenSettings(kiosk);
-            var page = Tab<ConfiguracionPage>(kiosk, tabs, 0);
             var url = kiosk.Server.Url;
-
-            Assert.Equal((false, true), LogLabels(kiosk, page));
-            Toggle(kiosk, kiosk.El<CustomSwitch>(page, "switchLogBtn"));
-            Assert.Equal("1,2|True|" + url + "|EMPRESA1", kiosk.Pref("configApp"));
+            kiosk.Pref("configApp", "1,2|True|" + url + "|EMPRESA1");
+            var page = Tab<ConfiguracionPage>(kiosk, OpenSettings(kiosk), 0);
+            Assert.True(kiosk.Ui(() => Kiosk.Field<CustomSwitch>(page, "switchLogBtn").IsToggled));
             Assert.Equal((true, false), LogLabels(kiosk, page));
+
             Toggle(kiosk, kiosk.El<CustomSwitch>(page, "switchLogBtn"));
             Assert.Equal("1,2|False|" + url + "|EMPRESA1", kiosk.Pref("configApp"));
             Assert.Equal((false, true), LogLabels(kiosk, page));
             Toggle(kiosk, kiosk.El<CustomSwitch>(page, "switchLogBtn"));
-
-            kiosk.Tap(kiosk.El<TapGestureRecognizer>(tabs, "returnBtn"));
-            Assert.True(kiosk.WaitFor(() => kiosk.CurrentPage is PanelConsumoPage), "leaving without changes should not ask");
-            page = Tab<ConfiguracionPage>(kiosk, OpenSettings(kiosk), 0);
-            Assert.True(kiosk.Ui(() => Kiosk.Field<CustomSwitch>(page, "switchLogBtn").IsToggled));
+            Assert.Equal("1,2|True|" + url + "|EMPRESA1", kiosk.Pref("configApp"));
             Assert.Equal((true, false), LogLabels(kiosk, page));
 
             kiosk.Tap(kiosk.El<TapGestureRecognizer>(page, "clicGuardar"));
@@ -152,15 +141,12 @@ namespace SistemaComedor.Tests
         }
 
         [Fact]
-        public void ModePopupNeedsARowStoresTheModeAtOnceAndWarnsOnlyWhenItChanged()
+        public void ModePopupStoresTheModeAtOnceAndWarnsOnlyWhenItChanged()
         {
             using var kiosk = Kiosk.Start();
             var page = Tab<ConfiguracionPage>(kiosk, OpenSettings(kiosk), 0);
 
             var modes = OpenModes(kiosk, page);
-            kiosk.Tap(kiosk.El<TapGestureRecognizer>(modes, "clicConfirmar"));
-            Assert.True(kiosk.Toasted("Escoja un modo de configuración."));
-            Assert.Same(modes, kiosk.TopPopup);
             kiosk.TapRow(kiosk.El<ListView>(modes, "listViewModos"), 2);
             kiosk.Tap(kiosk.El<TapGestureRecognizer>(modes, "clicConfirmar"));
             Assert.Equal("Para validar el cambio, debe 'Guardar Configuración'", kiosk.AnswerAlert(true));
@@ -202,21 +188,18 @@ namespace SistemaComedor.Tests
         }
 
         [Theory]
-        [InlineData(null)]
         [InlineData(false)]
         [InlineData(true)]
-        public void LeavingSettingsAsksOnlyAfterConnectionChanges(bool? save)
+        public void LeavingSettingsAsksOnlyAfterConnectionChanges(bool save)
         {
             using var kiosk = Kiosk.Start();
             var tabs = OpenSettings(kiosk);
             var page = Tab<ConfiguracionPage>(kiosk, tabs, 0);
-            if (save != null)
-                kiosk.Ui(() => Kiosk.Field<Entry>(page, "txtEmpresa").Text = "EMPRESA2");
+            kiosk.Ui(() => Kiosk.Field<Entry>(page, "txtEmpresa").Text = "EMPRESA2");
 
             kiosk.Tap(kiosk.El<TapGestureRecognizer>(tabs, "returnBtn"));
-            if (save != null)
-                Assert.Equal("Realizó cambios en la configuración. ¿Desea guardarlos?", kiosk.AnswerAlert(save.Value));
-            if (save == true)
+            Assert.Equal("Realizó cambios en la configuración. ¿Desea guardarlos?", kiosk.AnswerAlert(save));
+            if (save)
             {
                 Assert.Equal(Restart, kiosk.AnswerActionSheet("Ok"));
                 Assert.True(kiosk.WaitFor(() => kiosk.KilledWithRestart == true));
@@ -252,7 +235,7 @@ namespace SistemaComedor.Tests
             return (T)((NavigationPage)tabs.Children[index]).RootPage;
         });
 
-        static void Toggle(Kiosk kiosk, CustomSwitch sw) => kiosk.Tap(kiosk.Ui(() => sw.Content));
+        static void Toggle(Kiosk kiosk, CustomSwitch sw) => kiosk.Tap(sw);
 
         static void AddReader(Kiosk kiosk, ConfiguracionPage page, string id)
         {

@@ -11,7 +11,7 @@ namespace SistemaComedor.Droid
     /// Opened by another entry point rather than as launcher; it always hands off to MainActivity
     /// and finishes so it leaves no back-stack entry.
     /// </summary>
-    [Activity(Label = "d2Consumo", Icon = "@drawable/isotipo", Theme = "@style/MainTheme", MainLauncher = false)]
+    [Activity(Name = "SistemaComedor.Droid.SplashActivity", Label = "d2Consumo", Icon = "@drawable/isotipo", Theme = "@style/MainTheme", MainLauncher = false)]
     public class SplashActivity : Activity
     {
         Handler handler;

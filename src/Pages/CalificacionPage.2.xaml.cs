@@ -16,8 +16,7 @@ namespace SistemaComedor.Pages
 	public partial class CalificacionPage : PopupPage
 	{
 		/// <summary>
-		/// Popup where a diner answers each rating question by picking one option; the answers and
-		/// time are then saved before the payment screen opens.
+		/// Popup where a diner rates the meal by picking one option, which is posted to the server.
 		/// </summary>
 		public CalificacionPage()
 		{

@@ -292,6 +292,9 @@ namespace SistemaComedor.Pages
             {
                 
                 ImprimirLogs("Inicio hilos marcaciones y listas");
+                // Read here too: OnAppearing comes later, and a zero interval re-arms an offline
+                // poll at once, which reaches the 1000-poll restart within seconds.
+                TiempoConsulta = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeRequest());
                 timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
                 timerLista = new System.Threading.Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
 

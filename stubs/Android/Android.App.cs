@@ -13,12 +13,12 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {
+        public string Name { get; set; }
         public string Label { get; set; }
         public string Icon { get; set; }
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; }
     }
 
     public class Application : Context
@@ -36,6 +36,8 @@ namespace Android.App
         public void SetContentView(int layoutResID) => contentView = layoutResID;
         public void Finish() => DeviceHost.Finish(this);
         public void FinishAffinity() => DeviceHost.FinishAll();
+        // Nothing asks the user here (Essentials answers from the manifest), so no answer comes back.
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
     }
 
     public class ActivityManager : Java.Lang.Object
@@ -59,14 +61,12 @@ namespace Android.App
 
     public sealed class PendingIntent : Java.Lang.Object
     {
-        internal Intent Intent;
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) =>
-            new PendingIntent { Intent = intent };
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
     }
 
+    // CloseApp sets an alarm only below API 28; this device reports 33, so it never does.
     public class AlarmManager : Java.Lang.Object
     {
-        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) =>
-            DeviceHost.SetAlarm(operation.Intent, triggerAtMillis - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) { }
     }
 }

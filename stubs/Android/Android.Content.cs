@@ -83,11 +83,10 @@ namespace Android.Content
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor PutInt(string key, int value);
         void Apply();
-        bool Commit();
     }
 
     // One store per device folder: values live in memory (reads see an edit at once) and the whole
-    // map is written to the file on each Apply/Commit. A wrong-typed read throws, as on Android.
+    // map is written to the file on each Apply. A wrong-typed read throws, as on Android.
     sealed class SharedPreferences : ISharedPreferences
     {
         readonly string file;
@@ -129,7 +128,6 @@ namespace Android.Content
             public ISharedPreferencesEditor PutString(string key, string value) { changes[key] = value; return this; }
             public ISharedPreferencesEditor PutInt(string key, int value) { changes[key] = value; return this; }
             public void Apply() => prefs.Save(changes);
-            public bool Commit() { prefs.Save(changes); return true; }
         }
     }
 }
@@ -137,9 +135,9 @@ namespace Android.Content
 namespace Android.Content.PM
 {
     [Flags]
-    public enum ConfigChanges { Orientation = 0x80, ScreenLayout = 0x100, UiMode = 0x200, ScreenSize = 0x400, SmallestScreenSize = 0x800 }
+    public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4, SensorLandscape = 6, SensorPortrait = 7 }
+    public enum Permission { Denied = -1, Granted = 0 }
 
     public class ApplicationInfo : Java.Lang.Object { }
 

@@ -8,20 +8,18 @@ namespace Android.Graphics
 {
     public sealed class Bitmap : Java.Lang.Object
     {
-        public enum CompressFormat { Jpeg, Png, Webp }
+        public enum CompressFormat { Jpeg }
 
         SKBitmap sk;
         internal Bitmap(SKBitmap sk) { this.sk = sk; }
         public int Width => sk.Width;
-        public int Height => sk.Height;
 
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) =>
             new Bitmap(src.sk.Resize(new SKImageInfo(dstWidth, dstHeight), new SKSamplingOptions(filter ? SKFilterMode.Linear : SKFilterMode.Nearest)));
 
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
-            var fmt = format == CompressFormat.Jpeg ? SKEncodedImageFormat.Jpeg : format == CompressFormat.Png ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Webp;
-            using var data = sk.Encode(fmt, quality);
+            using var data = sk.Encode(SKEncodedImageFormat.Jpeg, quality);
             if (data == null) return false;
             data.SaveTo(stream);
             stream.Flush();
@@ -57,13 +55,13 @@ namespace Android.Graphics
 
     public class Path : Java.Lang.Object
     {
-        public enum Direction { Cw, Ccw }
+        public enum Direction { Ccw }
         public void AddRoundRect(RectF rect, float[] radii, Direction dir) { }
     }
 
     public class Paint : Java.Lang.Object
     {
-        public enum Style { Fill, Stroke, FillAndStroke }
+        public enum Style { Stroke }
         public bool AntiAlias { get; set; }
         public float StrokeWidth { get; set; }
         public Color Color { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for Android.OS, Android.Net, Android.Util and Android.Widget (Mono.Android): the looper
 // Handler, build data, the process, external storage inside the device folder, real free disk
-// space, an always-on Wi-Fi connection, Log/Base64, and Toast printed on standard output.
+// space, the machine's network as a Wi-Fi connection, Log/Base64, and Toast printed on standard output.
 using System;
 using System.IO;
 using Android.Runtime;
@@ -38,8 +38,8 @@ namespace Android.OS
 
         public static void KillProcess(int pid)
         {
-            if (pid == MyPid()) DeviceHost.KillProcess();
-            else System.Diagnostics.Process.GetProcessById(pid).Kill();
+            // The app only ever ends its own process.
+            DeviceHost.KillProcess();
         }
     }
 
@@ -68,7 +68,8 @@ namespace Android.Net
 
     public class ConnectivityManager : Java.Lang.Object
     {
-        public NetworkInfo ActiveNetworkInfo => new NetworkInfo();
+        // This machine's network: none when no interface but loopback is up, else taken for Wi-Fi.
+        public NetworkInfo ActiveNetworkInfo => System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() ? new NetworkInfo() : null;
     }
 
     public class NetworkInfo : Java.Lang.Object

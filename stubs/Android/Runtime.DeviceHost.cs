@@ -119,13 +119,6 @@ namespace Android.Runtime
             if (intent.Component != null) StartActivity(intent.Component);
         }
 
-        // An alarm outlives the process, so a relaunch set this way counts as the app's restart.
-        internal static void SetAlarm(Intent intent, long delayMillis)
-        {
-            if (intent.IsLaunch) launchRequested = true;
-            PostDelayed(() => StartActivity(intent), delayMillis);
-        }
-
         internal static Intent LaunchIntent(string package) =>
             package == PackageName && LauncherType != null ? new Intent { Component = LauncherType, IsLaunch = true } : null;
 

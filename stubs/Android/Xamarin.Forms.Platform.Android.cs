@@ -8,7 +8,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -59,8 +58,6 @@ namespace Xamarin.Forms
 
     sealed class HeadlessPlatformServices : IPlatformServices
     {
-        static readonly HttpClient http = new HttpClient();
-
         public bool IsInvokeRequired => !DeviceHost.IsLooperThread;
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
         public string RuntimePlatform => Device.Android;
@@ -71,8 +68,9 @@ namespace Xamarin.Forms
         public string GetHash(string input) => GetMD5Hash(input);
         public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
         public Color GetNamedColor(string name) => Color.Default;
-        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
-        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStorage(DeviceHost.Dir("files/.isolated"));
+        // Only a UriImageSource asks for these, and the app loads no image from a URI.
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
         public void OpenUriAction(Uri uri) => Console.Out.WriteLine("OpenUri: " + uri);
         public void QuitApplication() => DeviceHost.FinishAll();
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
@@ -120,19 +118,6 @@ namespace Xamarin.Forms
     sealed class HeadlessSystemResources : ISystemResourcesProvider
     {
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-    }
-
-    sealed class FolderStorage : IIsolatedStorageFile
-    {
-        readonly string root;
-        public FolderStorage(string root) { this.root = root; }
-        string P(string path) => Path.Combine(root, path);
-        public Task CreateDirectoryAsync(string path) { Directory.CreateDirectory(P(path)); return Task.CompletedTask; }
-        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(P(path)));
-        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(P(path)));
-        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(P(path))));
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(P(path), mode, access, share));
     }
 }
 
@@ -192,12 +177,7 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
-    {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement) { OldElement = oldElement; NewElement = newElement; }
-        public TElement OldElement { get; }
-        public TElement NewElement { get; }
-    }
+    public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element { }
 
     public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup where TElement : VisualElement
     {

@@ -1,9 +1,9 @@
 // Small working stand-in for the canteen web service (ServicioComedor.asmx), for running the app
 // without the real service.
 //
-// Usage:  cd stubs/Server && dotnet run -- [--port 5080] [--data data.json]
+// Usage:  cd stubs/Server && dotnet run -- [--port 5080]
 //   Listens on http://127.0.0.1:<port>/ServicioComedor.asmx/<Method> (configure the app with
-//   server URL http://127.0.0.1:<port>). The data file defaults to data.json beside the program.
+//   server URL http://127.0.0.1:<port>), answering from data.json beside the program.
 // A check-in, as a biometric reader would send it:
 //   curl -d "lector=1&identificacion=0102030405" http://127.0.0.1:5080/ServicioComedor.asmx/Marcar
 // Stop with Ctrl+C or SIGTERM.
@@ -25,10 +25,6 @@ public static class Program
                 switch (args[i])
                 {
                     case "--port": port = int.Parse(next()); break;
-                    case "--data": data = Path.GetFullPath(next()); break;
-                    case "-h": case "--help":
-                        Console.WriteLine("SistemaComedor.Server [--port N (default 5080, 0 = any free)] [--data PATH (default data.json beside the program)]");
-                        return 0;
                     default: throw new ArgumentException($"unknown argument {args[i]}");
                 }
             }

@@ -1,9 +1,9 @@
-// Stand-in for Xamarin.Essentials (Android): version tracking, permissions, the main thread and
-// Platform.Init, answered from the stand-in device (Android.Runtime.DeviceHost) and the manifest.
-using System;
+// Stand-in for Xamarin.Essentials (Android): version tracking, permissions and Platform's
+// activity hooks, answered from the stand-in device (Android.Runtime.DeviceHost) and the manifest.
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
+using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 
@@ -12,6 +12,8 @@ namespace Xamarin.Essentials
     public static class Platform
     {
         public static void Init(Activity activity, Bundle bundle) { }
+        // Requests are answered at once below, so none is waiting for the activity's answer.
+        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
     }
 
     public static class VersionTracking
@@ -19,16 +21,7 @@ namespace Xamarin.Essentials
         public static string CurrentVersion => DeviceHost.VersionName;
     }
 
-    public static class MainThread
-    {
-        public static void BeginInvokeOnMainThread(Action action)
-        {
-            if (DeviceHost.IsLooperThread) action();
-            else DeviceHost.Post(action);
-        }
-    }
-
-    public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted }
+    public enum PermissionStatus { Denied, Granted }
 
     public static class Permissions
     {

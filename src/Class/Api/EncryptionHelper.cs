@@ -10,7 +10,7 @@ namespace SistemaComedor.Class.Api
     /// </summary>
     public static class EncryptionHelper
     {
-        private static readonly byte[] Key = SHA256.HashData(Encoding.UTF8.GetBytes("SistemaComedor.ConexionBaseDatos"));
+        private static readonly byte[] Key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("SistemaComedor.ConexionBaseDatos"));
 
         public static string Encrypt(string plainText)
         {
@@ -18,7 +18,10 @@ namespace SistemaComedor.Class.Api
             {
                 aes.Key = Key;
                 aes.GenerateIV();
-                byte[] data = aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText), aes.IV);
+                byte[] plain = Encoding.UTF8.GetBytes(plainText);
+                byte[] data;
+                using (var encryptor = aes.CreateEncryptor())
+                    data = encryptor.TransformFinalBlock(plain, 0, plain.Length);
                 var result = new byte[aes.IV.Length + data.Length];
                 aes.IV.CopyTo(result, 0);
                 data.CopyTo(result, aes.IV.Length);
@@ -34,7 +37,9 @@ namespace SistemaComedor.Class.Api
                 aes.Key = Key;
                 byte[] iv = new byte[aes.BlockSize / 8];
                 Array.Copy(data, iv, iv.Length);
-                return Encoding.UTF8.GetString(aes.DecryptCbc(data.AsSpan(iv.Length), iv));
+                aes.IV = iv;
+                using (var decryptor = aes.CreateDecryptor())
+                    return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(data, iv.Length, data.Length - iv.Length));
             }
         }
     }

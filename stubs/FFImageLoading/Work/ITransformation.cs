@@ -1,8 +1,7 @@
-// Stand-in for FFImageLoading's ITransformation: an image transformation, named by its Key.
+// Stand-in for FFImageLoading's ITransformation: an image transformation.
 namespace FFImageLoading.Work
 {
     public interface ITransformation
     {
-        string Key { get; }
     }
 }

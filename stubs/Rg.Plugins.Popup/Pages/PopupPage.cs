@@ -1,13 +1,9 @@
 // Stand-in for Rg.Plugins.Popup's PopupPage: a ContentPage shown above the current page through
 // PopupNavigation. It keeps the members the app's popups set or override: the bindable
 // CloseWhenBackgroundIsClicked and Animation, and OnBackgroundClicked (void, as
-// CalificacionPage overrides it), which closes the popup when CloseWhenBackgroundIsClicked is set.
-// OnBackButtonPressed is Page's own. SendBackgroundClick is how a host reports a tap outside
-// the popup's content (nothing is drawn here).
-using System;
-using System.Linq;
+// CalificacionPage overrides it). Nothing is drawn here, so no tap outside a popup reaches it.
+// OnBackButtonPressed is Page's own.
 using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Pages
@@ -32,19 +28,6 @@ namespace Rg.Plugins.Popup.Pages
             set => SetValue(AnimationProperty, value);
         }
 
-        public event EventHandler BackgroundClicked;
-
-        /// <summary>A tap outside the popup's content.</summary>
-        public void SendBackgroundClick()
-        {
-            BackgroundClicked?.Invoke(this, EventArgs.Empty);
-            OnBackgroundClicked();
-        }
-
-        protected virtual void OnBackgroundClicked()
-        {
-            if (CloseWhenBackgroundIsClicked && PopupNavigation.Instance.PopupStack.Contains(this))
-                _ = PopupNavigation.Instance.RemovePageAsync(this);
-        }
+        protected virtual void OnBackgroundClicked() { }
     }
 }

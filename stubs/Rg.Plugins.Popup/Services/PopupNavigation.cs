@@ -1,9 +1,9 @@
-// Stand-in for Rg.Plugins.Popup's PopupNavigation (and IPopupNavigation): the stack of open
-// popups. Pushing gives the popup Application.Current as its parent (so resources and the app's
-// events reach it) and sends its Appearing; removing sends its Disappearing. The work is done on
-// the main thread when Xamarin.Forms has one (Device.BeginInvokeOnMainThread), or at once when
-// the caller is already on it or no platform services are installed. Popping an empty stack, or
-// removing a page that is not on it, fails with InvalidOperationException.
+// Stand-in for Rg.Plugins.Popup's PopupNavigation: the stack of open popups. Pushing gives the
+// popup Application.Current as its parent (so resources and the app's events reach it) and sends
+// its Appearing; popping sends its Disappearing. The work is done on the main thread when
+// Xamarin.Forms has one (Device.BeginInvokeOnMainThread), or at once when the caller is already
+// on it or no platform services are installed. Popping an empty stack fails with
+// InvalidOperationException.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -12,21 +12,12 @@ using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Services
 {
-    public interface IPopupNavigation
-    {
-        IReadOnlyList<PopupPage> PopupStack { get; }
-        Task PushAsync(PopupPage page, bool animate = true);
-        Task PopAsync(bool animate = true);
-        Task PopAllAsync(bool animate = true);
-        Task RemovePageAsync(PopupPage page, bool animate = true);
-    }
-
     public static class PopupNavigation
     {
-        public static IPopupNavigation Instance { get; } = new PopupNavigationImpl();
+        public static PopupNavigationImpl Instance { get; } = new PopupNavigationImpl();
     }
 
-    internal sealed class PopupNavigationImpl : IPopupNavigation
+    public sealed class PopupNavigationImpl
     {
         readonly object gate = new object();
         readonly List<PopupPage> stack = new List<PopupPage>();
@@ -59,39 +50,10 @@ namespace Rg.Plugins.Popup.Services
                 if (stack.Count == 0)
                     throw new InvalidOperationException("There is no popup page on the PopupStack to pop.");
                 top = stack[stack.Count - 1];
+                stack.RemoveAt(stack.Count - 1);
             }
-            Remove(top);
+            top.SendDisappearing();
         });
-
-        public Task PopAllAsync(bool animate = true) => OnMainThread(() =>
-        {
-            PopupPage[] pages;
-            lock (gate)
-            {
-                if (stack.Count == 0)
-                    throw new InvalidOperationException("There is no popup page on the PopupStack to pop.");
-                pages = stack.ToArray();
-            }
-            for (int i = pages.Length - 1; i >= 0; i--)
-                Remove(pages[i]);
-        });
-
-        public Task RemovePageAsync(PopupPage page, bool animate = true) => OnMainThread(() =>
-        {
-            if (page == null)
-                throw new ArgumentNullException(nameof(page));
-            Remove(page);
-        });
-
-        void Remove(PopupPage page)
-        {
-            lock (gate)
-            {
-                if (!stack.Remove(page))
-                    throw new InvalidOperationException("This popup page is not on the PopupStack.");
-            }
-            page.SendDisappearing();
-        }
 
         static Task OnMainThread(Action action)
         {
