@@ -60,6 +60,26 @@ namespace SistemaComedor.Tests
             Assert.True(Math.Abs(cpu - busy) < 0.3, $"CpuStatus {cpu}, busy share {busy:0.00}");
         }
 
+        /// <summary>
+        /// A dish is kept with today's time and given back the same day; one from an earlier day
+        /// is deleted and gives "".
+        /// </summary>
+        [Fact]
+        public void ASavedDishIsReadBackOnItsDayAndDroppedOnALaterOne()
+        {
+            using var kiosk = Kiosk.Start();
+            var service = DependencyService.Get<IOpenAppService>();
+            var file = kiosk.DeviceFiles + "/Dishes/0102030405/Almuerzo_0102030405_dish.txt";
+
+            service.SaveDish("0102030405", "Seco de pollo", "Almuerzo");
+            Assert.InRange(File.GetLastWriteTime(file), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+            Assert.Equal("Seco de pollo", service.ExistDish("0102030405", "Almuerzo").Trim());
+
+            File.SetLastWriteTime(file, DateTime.Now.AddDays(-1));
+            Assert.Equal("", service.ExistDish("0102030405", "Almuerzo"));
+            Assert.False(File.Exists(file));
+        }
+
         [Fact]
         public void WithLoggingOnTheAppsLogLinesGoToTheLogFileUnderItsHeaderNotToTheConsole()
         {

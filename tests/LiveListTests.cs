@@ -1,6 +1,7 @@
 using System.Collections;
 using FFImageLoading.Forms;
 using SistemaComedor.Class;
+using SistemaComedor.Class.Interfaces;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
@@ -28,6 +29,11 @@ namespace SistemaComedor.Tests
             Assert.Equal("Menestra con carne", Text(kiosk, "lbltexto2"));
             Assert.Equal("Conectado", Text(kiosk, "statusBD"));
             Assert.Equal(Color.FromHex("#d7e3bd"), BarColour(kiosk));
+
+            // The service stops answering: the screen says so and the idle icon replaces the list.
+            kiosk.Server.Stop();
+            Assert.True(kiosk.WaitFor(() => Kiosk.Field<Label>(kiosk.Panel, "statusBD").Text == "No Conectado" && Shown(kiosk, "InicioIcon") && !Shown(kiosk, "ListaConsumo"), 3),
+                "status: " + Text(kiosk, "statusBD"));
         }
 
         /// <summary>
@@ -99,6 +105,11 @@ namespace SistemaComedor.Tests
             var row = kiosk.Row(list, 0);
             var image = kiosk.Ui(() => Kiosk.Descendants<CachedImage>(row).Single().Source);
             Assert.Equal(photo, Assert.IsType<FileImageSource>(image).File);
+
+            // The picture is closed once written (the app saves it from a poll's thread).
+            DependencyService.Get<IOpenAppService>().SaveImage("0999999999", kiosk.Server.Data.Companies[0].Employees.Single(e => e.Identificacion == Ana).Photo);
+            var other = kiosk.DeviceFiles + "/Pictures/0999999999.jpg";
+            Assert.True(File.Exists(other) && !Directory.GetFiles("/proc/self/fd").Any(fd => new FileInfo(fd).LinkTarget == other), "the saved photo is left open");
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System.Collections;
 using SistemaComedor.Class;
+using System.Text;
+using Rg.Plugins.Popup.Services;
 using SistemaComedor.Pages;
+using SistemaComedor.Pages.Dialogs;
 using SistemaComedor.Server;
 using Xamarin.Forms;
 using Xunit;
@@ -129,6 +132,30 @@ namespace SistemaComedor.Tests
             Assert.True(kiosk.WaitFor(() => list.IsEnabled));
         }
 
+        /// <summary>
+        /// The delivery dialog, opened on a row's check-in: its one-second countdown must not
+        /// close it while the confirmation is answered later, so its caller hears once.
+        /// </summary>
+        [Fact]
+        public void Mode1DeliveryDialogConfirmsOnceEvenWhenTheAnswerOutlastsItsCountdown()
+        {
+            using var kiosk = Kiosk.Start("1", prefs: ("tiempoOption", "1"));
+            var seq = kiosk.Marcar(Ana);
+            var list = kiosk.El<ListView>(kiosk.Panel, ListOf["1"]);
+            Assert.True(kiosk.WaitFor(() => list.ItemsSource is IList rows && rows.Count > 0));
+            var item = kiosk.Ui(() => (ConsumoObjectClass)((IList)list.ItemsSource)[0]);
+            kiosk.Server.Log = new SlowAnswer("ActualizaEstadoConsumo", 2500);
+            int answers = 0;
+            var dialog = kiosk.Ui(() => new DialogEntregaPlatoPage(item, _ => Interlocked.Increment(ref answers)));
+            kiosk.Ui(() => PopupNavigation.Instance.PushAsync(dialog));
+
+            kiosk.Tap(kiosk.El<TapGestureRecognizer>(dialog, "clicConfirmar"));
+            Assert.True(kiosk.Toasted("Consumo entregado exitosamente.", 6));
+            Assert.True(Of(kiosk, seq).Delivered);
+            Assert.False(kiosk.WaitFor(() => answers != 1, 1.5), "answers: " + answers);
+            Assert.Null(kiosk.TopPopup);
+        }
+
         [Fact]
         public void Mode2RatingThatAsksAReasonOpensTheRatingsReasonsAndRegistersBoth()
         {
@@ -194,6 +221,40 @@ namespace SistemaComedor.Tests
 
             kiosk.TapRow(ratings, 1);
             Assert.True(kiosk.WaitFor(() => kiosk.Output.Split(refused).Length == 3, 5), "the same rating is not sent again");
+        }
+
+        [Fact]
+        public void Mode2RefusedReasonToastsAndLetsTheSameReasonBeSentAgain()
+        {
+            using var kiosk = Kiosk.Start("2");
+            var seq = kiosk.Marcar(Ana);
+            Deliver(kiosk, seq);
+            Click(kiosk, RowButton(kiosk, "2"));
+            kiosk.TapRow(kiosk.El<ListView>(kiosk.WaitPopup<CalificacionPage>(), "listViewCalificacionesText"), 3);
+            var motivo = kiosk.WaitPopup<MotivoPage>();
+            var reasons = kiosk.El<ListView>(motivo, "listViewMotivoText");
+            // Rated elsewhere in the meantime: the server refuses the rating with its reason.
+            Assert.Equal("1", kiosk.Server.Invoke("RegistroOpcionCalificacion", new Dictionary<string, string>
+                { ["empresa"] = "EMPRESA1", ["usuario"] = "101", ["opcion"] = "1", ["secuencial_tran"] = seq.ToString(), ["motivo"] = "0" }).Body);
+
+            const string refused = "Toast: No se realizó el registro de su calificación, intente nuevamente.";
+            kiosk.TapRow(reasons, 1);
+            Assert.True(kiosk.WaitFor(() => kiosk.Output.Contains(refused) && reasons.IsEnabled && kiosk.TopPopup == motivo, 5), "the refused reason does not leave the list enabled");
+            kiosk.TapRow(reasons, 1);
+            Assert.True(kiosk.WaitFor(() => kiosk.Output.Split(refused).Length == 3, 5), "the same reason is not sent again");
+        }
+
+        /// <summary>
+        /// A server log that holds back the answer to one method: the stand-in logs each call
+        /// just before it answers.
+        /// </summary>
+        sealed class SlowAnswer : TextWriter
+        {
+            readonly string method;
+            readonly int millis;
+            public SlowAnswer(string method, int millis) { this.method = method; this.millis = millis; }
+            public override Encoding Encoding => Encoding.UTF8;
+            public override void WriteLine(string value) { if (value.Contains(" " + method + " ")) Thread.Sleep(millis); }
         }
     }
 }

@@ -68,16 +68,17 @@ namespace SistemaComedor.Tests
         {
             using var kiosk = Kiosk.Start();
             var page = Tab<SettingsPage>(kiosk, OpenSettings(kiosk), 2);
-            FillDatabase(kiosk, page, "10.0.0.5", "sa", "Secreta99", "Comedor");
+            // A port after a comma, and a comma in the password, come back as typed.
+            FillDatabase(kiosk, page, "10.0.0.5,1433", "sa", "Secreta,99", "Comedor");
             kiosk.Tap(kiosk.El<Frame>(page, "guardarBtn"));
 
             Assert.True(kiosk.Toasted("Cadena de conexión guardada exitosamente!"));
             var stored = kiosk.Pref("sqlconnection");
             Assert.NotEqual("", stored);
-            Assert.DoesNotContain("Secreta99", stored);
+            Assert.DoesNotContain("Secreta", stored);
             Assert.DoesNotContain("10.0.0.5", stored);
             var again = kiosk.Ui(() => new SettingsPage());
-            Assert.Equal(new[] { "10.0.0.5", "sa", "Secreta99", "Comedor" }, DatabaseFields(kiosk, again));
+            Assert.Equal(new[] { "10.0.0.5,1433", "sa", "Secreta,99", "Comedor" }, DatabaseFields(kiosk, again));
         }
 
         [Fact]

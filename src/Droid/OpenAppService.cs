@@ -500,6 +500,7 @@ namespace SistemaComedor.Droid
                 {
                     PrintWriter writer = new PrintWriter(rutaArchivo, "UTF-8");
                     writer.Println("");
+                    writer.Close();
                 }
             }
             catch (System.Exception ex)
@@ -909,6 +910,7 @@ namespace SistemaComedor.Droid
             // arrived, and any other code, including no route, gives false.
             Java.Lang.Process mIpAddrProcess = Java.Lang.Runtime.GetRuntime().Exec(new string[] { "ping", "-w", "3", "-c", "1", url });
             int mExitValue = await mIpAddrProcess.WaitForAsync();
+            mIpAddrProcess.Destroy();
             if (mExitValue == 0)
             {
                 return true;
@@ -1110,6 +1112,7 @@ namespace SistemaComedor.Droid
 
                         FileStream photoStream = new FileStream(this.pathLog + "/Pictures" + File.Separator + id + ".jpg", FileMode.Create);
                         bitmapSd.Compress(Bitmap.CompressFormat.Jpeg, 30, photoStream);
+                        photoStream.Close();
                         bitmapSd.Dispose();
                     }
                     else
@@ -1118,11 +1121,12 @@ namespace SistemaComedor.Droid
 
                         FileStream photoStream = new FileStream(this.pathLog + "/Pictures" + File.Separator + id + ".jpg", FileMode.Create);
                         bitmapSd.Compress(Bitmap.CompressFormat.Jpeg, 40, photoStream);
+                        photoStream.Close();
                     }
 
                     pictureBitmap.Dispose();
                     folder2.Dispose();
-                    writter.Dispose();
+                    writter?.Dispose();
 
                 }
                 Picture.Dispose();
@@ -1203,7 +1207,7 @@ namespace SistemaComedor.Droid
                     writer.Println(data);
                     writer.Close();
                     writer.Flush();
-                    oldFile.SetLastModified(DateTime.Now.Ticks);
+                    oldFile.SetLastModified(DateTimeOffset.Now.ToUnixTimeMilliseconds());
                 }
                 catch (System.Exception ex)
                 {
@@ -1233,7 +1237,7 @@ namespace SistemaComedor.Droid
                 if (file.Exists())
                 {
                     //Fecha archivo
-                    DateTime dateTimeOld = new DateTime(file.LastModified());
+                    DateTime dateTimeOld = DateTimeOffset.FromUnixTimeMilliseconds(file.LastModified()).LocalDateTime;
                     string fArchivo = dateTimeOld.ToString("yyyy-MM-dd");
 
                     //Fecha Actual
@@ -1242,7 +1246,7 @@ namespace SistemaComedor.Droid
 
                     //Comparar Fecha
                     if (DateTime.Compare(DateTime.ParseExact(fActual, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture),
-                                DateTime.ParseExact(fArchivo, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)) > 1)
+                                DateTime.ParseExact(fArchivo, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)) > 0)
                     {
                         file.Delete();
                         mensaje = "";

@@ -46,6 +46,15 @@ namespace SistemaComedor.Droid
            
         }
 
+        /// <summary>
+        /// Leaving during the first-launch delay drops the pending hand-off to MainActivity.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            handler?.RemoveCallbacksAndMessages(null);
+            base.OnDestroy();
+        }
+
         public string isFirstTime()
         {
             var prefs = PreferenceManager.GetDefaultSharedPreferences(this);

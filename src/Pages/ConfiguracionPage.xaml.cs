@@ -205,7 +205,7 @@ namespace SistemaComedor.Pages
 
         protected override void OnAppearing()
         {
-            base.OnDisappearing();
+            base.OnAppearing();
         }
 
         void SwitchIsLogActive(object sender, ToggledEventArgs e)

@@ -183,7 +183,7 @@ namespace SistemaComedor.Pages
                 PanelConsumoPage.ImprimirLogs("-- Inicio Registrando Opción ws");
 
                 // The start time is captured only so the time each request took can be logged.
-                TimeSpan start_time = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                TimeSpan start_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 
                 // Without Wi-Fi no request is made and the send counts as failed.
                 bool isOtaviableSend = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
@@ -241,7 +241,7 @@ namespace SistemaComedor.Pages
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Respuesta RegistroOpcionMenu -> " + data);
 
-                                TimeSpan end_time0 = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                                TimeSpan end_time0 = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                                 TimeSpan elapsed = end_time0 - start_time;
 
                                 PanelConsumoPage.ImprimirLogs("-- Fin Registrando Opción ws demora: " + elapsed.ToString(@"hh\:mm\:ss\.fff"));
@@ -250,7 +250,7 @@ namespace SistemaComedor.Pages
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Respuesta RegistroOpcionMenu -> " + response.ReasonPhrase);
 
-                                TimeSpan end_time = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                                TimeSpan end_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                                 TimeSpan elapsed = end_time - start_time;
 
                                 PanelConsumoPage.ImprimirLogs("-- Fin Registrando Opción ws demora: " + elapsed.ToString(@"hh\:mm\:ss\.fff"));
@@ -260,7 +260,7 @@ namespace SistemaComedor.Pages
                         }
                         else
                         {
-                            TimeSpan end_time = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                            TimeSpan end_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                             TimeSpan elapsed = end_time - start_time;
 
                             PanelConsumoPage.ImprimirLogs("-- Fin Registrando Opción ws demora: " + elapsed.ToString(@"hh\:mm\:ss\.fff") + " --E-- " + response.RequestMessage.ToString());

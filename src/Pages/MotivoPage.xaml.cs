@@ -183,7 +183,7 @@ namespace SistemaComedor.Pages
             {
                 PanelConsumoPage.ImprimirLogs("-- Inicio Registrando Motivo ws");
                 // The start time is kept only to log how long the call took.
-                TimeSpan iniciows = TimeSpan.Parse((DateTime.Now.ToString("hh\\:mm\\:ss\\.fff")));
+                TimeSpan iniciows = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
 
                 bool isWifiEnabled = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
                 if (isWifiEnabled)
@@ -194,8 +194,9 @@ namespace SistemaComedor.Pages
                         // The local time is built as year-month-day hour:minute:second, with every
                         // part after the year padded to two digits. For example, 9 past 7 and 5
                         // seconds becomes "07:09:05".
-                        string fecha = DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString().PadLeft(2, '0') + "-" + DateTime.Now.Day.ToString().PadLeft(2, '0')
-                        + " " + DateTime.Now.Hour.ToString().PadLeft(2, '0') + ":" + DateTime.Now.Minute.ToString().PadLeft(2, '0') + ":" + DateTime.Now.Second.ToString().PadLeft(2, '0');
+                        DateTime ahora = DateTime.Now;
+                        string fecha = ahora.Year.ToString() + "-" + ahora.Month.ToString().PadLeft(2, '0') + "-" + ahora.Day.ToString().PadLeft(2, '0')
+                        + " " + ahora.Hour.ToString().PadLeft(2, '0') + ":" + ahora.Minute.ToString().PadLeft(2, '0') + ":" + ahora.Second.ToString().PadLeft(2, '0');
 
                         // A new client is made for each call and disposed in finally. Its
                         // 30-second limit raises TaskCanceledException, which the catch below logs
@@ -225,14 +226,14 @@ namespace SistemaComedor.Pages
                             if (!result.Equals("-1"))
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Respuesta RegistroOpcionCalificacion -> " + result);
-                                TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("hh\\:mm\\:ss\\.fff")));
+                                TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
                                 TimeSpan resultcros = finws - iniciows;
                                 PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + resultcros.ToString("hh\\:mm\\:ss\\.fff"));
                             }
                             else
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion -> " + dataInf.ReasonPhrase.ToString());
-                                TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("hh\\:mm\\:ss\\.fff")));
+                                TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
                                 TimeSpan resultcros = finws - iniciows;
                                 PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + resultcros.ToString("hh\\:mm\\:ss\\.fff"));
                                 isOk = false;
@@ -241,7 +242,7 @@ namespace SistemaComedor.Pages
                         else
                         {
                             PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion ->" + dataInf.RequestMessage.ToString());
-                            TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("hh\\:mm\\:ss\\.fff")));
+                            TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
                             TimeSpan resultcros = finws - iniciows;
                             PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + resultcros.ToString("hh\\:mm\\:ss\\.fff"));
                             isOk = false;

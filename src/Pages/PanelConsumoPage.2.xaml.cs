@@ -155,13 +155,14 @@ namespace SistemaComedor.Pages
                                                 });
                                             }
                                         }
-                                        ListForColor.Clear();
+                                        ListForColor?.Clear();
                                         // The JSON is parsed a second time, so the colour list
                                         // above can be cleared without touching the displayed
                                         // list. Records with an empty identificacion carry only
-                                        // the period header and are left out of the list.
+                                        // the period header and are left out of the list. A body
+                                        // of "null" lists nothing.
                                         IEnumerable<ConsumoObjectClass> itemListQueried =
-                                        from w in JsonConvert.DeserializeObject<ObservableCollection<ConsumoObjectClass>>(Json)
+                                        from w in JsonConvert.DeserializeObject<ObservableCollection<ConsumoObjectClass>>(Json) ?? new ObservableCollection<ConsumoObjectClass>()
                                         where !w.identificacion.Equals("")
                                         select w;
                                         ObservableCollection<ConsumoObjectClass> _listaEmpleados = new ObservableCollection<ConsumoObjectClass>();
@@ -256,6 +257,10 @@ namespace SistemaComedor.Pages
                             catch (Exception e)
                             {
                                 ImprimirLogs("Exception 1 ListadoMarcacion: " + Utility.FlattenException(e));
+                                // A request that fails or times out means no answer from the
+                                // service: the screen shows it as not connected.
+                                SetImgEstadoDb(false);
+                                SetErrorDb(true);
                                 // Each re-arm disposes the old timer before creating a new one, so
                                 // only one pending poll exists at a time.
                                 timerLista.Dispose();
@@ -355,7 +360,8 @@ namespace SistemaComedor.Pages
                             Uri uri = new Uri(string.Format(urlServer + URLAPI + "EnviaRecursos", string.Empty));
                             // Timestamp format is yyyy-MM-dd HH:mm:ss with a 24-hour clock; hour 9
                             // is sent as "09".
-                            string FechaHora = DateTime.Now.Year + "-" + DateTime.Now.Month.ToString().PadLeft(2, '0') + "-" + DateTime.Now.Day.ToString().PadLeft(2, '0') + " " + DateTime.Now.Hour.ToString().PadLeft(2, '0') + ":" + DateTime.Now.Minute.ToString().PadLeft(2, '0') + ":" + DateTime.Now.Second.ToString().PadLeft(2, '0');
+                            DateTime ahora = DateTime.Now;
+                            string FechaHora = ahora.Year + "-" + ahora.Month.ToString().PadLeft(2, '0') + "-" + ahora.Day.ToString().PadLeft(2, '0') + " " + ahora.Hour.ToString().PadLeft(2, '0') + ":" + ahora.Minute.ToString().PadLeft(2, '0') + ":" + ahora.Second.ToString().PadLeft(2, '0');
                             clientRecursos = new System.Net.Http.HttpClient();
                             Dictionary<string, string> data = new Dictionary<string, string>();
                             data.Add("empresa", empresa);
@@ -424,7 +430,7 @@ namespace SistemaComedor.Pages
                         ImprimirLogs("-- Inicio Obteniendo Opciones ws");
                         // Time of day is read only to log how long the request took. It is parsed
                         // from a formatted string and is not used for any decision.
-                        TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString("hh\\:mm\\:ss\\.fff"));
+                        TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString("HH\\:mm\\:ss\\.fff"));
                         bool EsActivo = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
                         if (EsActivo && validUrl(urlServer))
                         {
@@ -448,13 +454,13 @@ namespace SistemaComedor.Pages
                                 options = JsonConvert.DeserializeObject<ObservableCollection<ItemConsumo>>(Json);
                                 DependencyService.Get<IOpenAppService>().SaveLocalResources("menus", Json);
                                 ImprimirLogs("-- Respuesta Obteniendo Opciones  ->" + Json);
-                                TimeSpan final = TimeSpan.Parse(DateTime.Now.ToString("hh\\:mm\\:ss\\.fff"));
+                                TimeSpan final = TimeSpan.Parse(DateTime.Now.ToString("HH\\:mm\\:ss\\.fff"));
                                 TimeSpan demora = final.Subtract(inicio);
                                 ImprimirLogs("-- Fin Obteniendo Opciones ws demora: " + demora.ToString("hh\\:mm\\:ss\\.fff"));
                             }
                             else
                             {
-                                TimeSpan final = TimeSpan.Parse(DateTime.Now.ToString("hh\\:mm\\:ss\\.fff"));
+                                TimeSpan final = TimeSpan.Parse(DateTime.Now.ToString("HH\\:mm\\:ss\\.fff"));
                                 TimeSpan demora = final.Subtract(inicio);
                                 ImprimirLogs("--Fin Obteniendo Opciones ws demora: " + demora.ToString("hh\\:mm\\:ss\\.fff") + " --E-- " + result.ReasonPhrase);
                             }
@@ -659,9 +665,9 @@ namespace SistemaComedor.Pages
             }
             finally
             {
-                // clientImg is created at the start of the try; a failure before that point would
-                // leave it as it was.
-                clientImg.Dispose();
+                // clientImg is created at the start of the try; a failure before that point leaves
+                // it as it was, null before the first photo.
+                clientImg?.Dispose();
                 ImprimirLogs("Terminar obtener Imagen persona");
             }
         }

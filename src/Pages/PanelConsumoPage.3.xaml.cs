@@ -72,10 +72,10 @@ namespace SistemaComedor.Pages
             try
             {
 				ImprimirLogs($"Inicio presionó botón seleccionó menú");
-				// The hh format is the 12-hour clock, and the time is parsed back into a TimeSpan
+				// The HH format is the 24-hour clock, and the time is parsed back into a TimeSpan
 				// only to measure elapsed time. For example, 10:15:02.500 minus 10:15:00.250 logs
 				// 00:00:02.250.
-				TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+				TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                 ConsumoObjectClass itemSelec = (ConsumoObjectClass)((Button)sender).CommandParameter;
                 // Current empleado
                 if (itemSelec != null)
@@ -100,7 +100,7 @@ namespace SistemaComedor.Pages
                             listAsistenciaEmpl.IsEnabled = true;
 						}
 						ImprimirLogs($"Fin presionó botón seleccionó menú");
-						TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+						TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 						TimeSpan diff = fin - inicio;
 						ImprimirLogs($"Demora total: {diff.ToString(@"hh\:mm\:ss\.fff")}");
                     }
@@ -121,7 +121,9 @@ namespace SistemaComedor.Pages
             {
 				ImprimirLogs($"Fin presionó botón seleccionó menú --- Error selección menú: {Utility.FlattenException(ex)}");
 				// Polling is restarted here because the timers may already have been disposed
-				// before the exception was thrown.
+				// before the exception was thrown; live ones are disposed first.
+				timerLista?.Dispose();
+				timerMarcaciones?.Dispose();
 				timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
                 timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
                 listAsistenciaEmpl.IsEnabled = true;
@@ -216,7 +218,7 @@ namespace SistemaComedor.Pages
             try
             {
 				ImprimirLogs($"Inicio presionó botón entregar consumo");
-				TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+				TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                 var botonEntregar = (Button)sender;
                 ConsumoObjectClass itemSelec = (ConsumoObjectClass)((Button)sender).CommandParameter;
                 botonEntregar.IsVisible = false;
@@ -244,7 +246,7 @@ namespace SistemaComedor.Pages
                         timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
                         listConsumoCatering.IsEnabled = true;
 						ImprimirLogs($"Fin presionó botón entregar consumo");
-						TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+						TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 						TimeSpan diff = fin - inicio;
 						ImprimirLogs($"Demora total: {diff.ToString(@"hh\:mm\:ss\.fff")}");
 
@@ -252,6 +254,7 @@ namespace SistemaComedor.Pages
                     else
                     {
 						ImprimirLogs($"Fin presionó botón entregar consumo --E-- Usuario identificación vacía");
+                        botonEntregar.IsVisible = true;
                     }
 
                 }
@@ -266,6 +269,9 @@ namespace SistemaComedor.Pages
             {
 				ImprimirLogs($"Fin presionó botón entregar consumo --E-- Error entregando consumo: {Utility.FlattenException(ex)}");
 				ImprimirLogs($"Error entregando plato: {Utility.FlattenException(ex)}");
+				((Button)sender).IsVisible = true;
+				timerLista?.Dispose();
+				timerMarcaciones?.Dispose();
 				timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
                 timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
                 listConsumoCatering.IsEnabled = true;
@@ -280,7 +286,7 @@ namespace SistemaComedor.Pages
             try
             {
 				ImprimirLogs($"-- Inicio actualizando estado consumo ws");
-				TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+				TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                 if (DependencyService.Get<IOpenAppService>().IsWifiEnabled())
                 {
                     if (validUrl(urlServer))
@@ -292,17 +298,18 @@ namespace SistemaComedor.Pages
                         // Builds the local time as year-month-day hour:minute:second in 24-hour
                         // form, each part after the year padded to two digits. For example, month
                         // 3 and minute 7 become "03" and "07".
-                        string fechaRequest = DateTime.Now.Year.ToString()
+                        DateTime ahora = DateTime.Now;
+                        string fechaRequest = ahora.Year.ToString()
                             + "-"
-                            + DateTime.Now.Month.ToString().PadLeft(2, '0')
+                            + ahora.Month.ToString().PadLeft(2, '0')
                             + "-"
-                            + DateTime.Now.Day.ToString().PadLeft(2, '0')
+                            + ahora.Day.ToString().PadLeft(2, '0')
                             + " "
-                            + DateTime.Now.Hour.ToString().PadLeft(2, '0')
+                            + ahora.Hour.ToString().PadLeft(2, '0')
                             + ":"
-                            + DateTime.Now.Minute.ToString().PadLeft(2, '0')
+                            + ahora.Minute.ToString().PadLeft(2, '0')
                             + ":"
-                            + DateTime.Now.Second.ToString().PadLeft(2, '0');
+                            + ahora.Second.ToString().PadLeft(2, '0');
                         // These are the fields the service receives: company, request time, device
                         // id, employee id and transaction sequence.
                         var valGetAcepta = new Dictionary<string, string>
@@ -339,14 +346,14 @@ namespace SistemaComedor.Pages
                             if (!datos.Equals("-1"))
                             {
 								ImprimirLogs($"-- Respuesta ActualizaEstadoConsumo -> {datos}");
-								TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+								TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 								TimeSpan diff = fin - inicio;
 								ImprimirLogs($"-- Fin actualizando estado consumo ws demora: {diff.ToString(@"hh\:mm\:ss\.fff")}");
 							}
                             else
                             {
 								ImprimirLogs($"-- Error ActualizaEstadoConsumo -> {data.RequestMessage}");
-								TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+								TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 								TimeSpan diff = fin - inicio;
 								ImprimirLogs($"-- Fin actualizando estado consumo ws demora: {diff.ToString(@"hh\:mm\:ss\.fff")}");
 								isOk = false;
@@ -355,7 +362,7 @@ namespace SistemaComedor.Pages
 
                         else
                         {
-							TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+							TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 							TimeSpan diff = fin - inicio;
 							ImprimirLogs($"-- Fin actualizando estado consumo ws demora: {diff.ToString(@"hh\:mm\:ss\.fff")} --E-- {data.RequestMessage}");
 							isOk = false;
@@ -424,7 +431,7 @@ namespace SistemaComedor.Pages
             try
             {
 				ImprimirLogs($"Inicio presionó botón calificar consumo");
-				TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+				TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 				ConsumoObjectClass itemSelec = (ConsumoObjectClass)((Button)sender).CommandParameter;
                 // Current empleado
                 if (itemSelec != null)
@@ -449,7 +456,7 @@ namespace SistemaComedor.Pages
                                     listCalificacionConsum.IsEnabled = true;
                                 }
 								ImprimirLogs($"Fin presionó botón calificar consumo y motivo");
-								TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+								TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 								TimeSpan diff = fin - inicio;
 								ImprimirLogs($"Demora total: {diff.ToString(@"hh\:mm\:ss\.fff")}");
                             }
@@ -459,7 +466,7 @@ namespace SistemaComedor.Pages
                                 timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
                                 listCalificacionConsum.IsEnabled = true;
 								ImprimirLogs($"Fin presionó botón calificar consumo");
-								TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+								TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 								TimeSpan diff = fin - inicio;
 								ImprimirLogs($"Demora total: {diff.ToString(@"hh\:mm\:ss\.fff")}");
 							}
@@ -470,7 +477,7 @@ namespace SistemaComedor.Pages
                             timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
                             listCalificacionConsum.IsEnabled = true;
 							ImprimirLogs($"Fin presionó botón calificar consumo --E-- Calificación no válida");
-							TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+							TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 							TimeSpan diff = fin - inicio;
 							ImprimirLogs($"Demora total: {diff.ToString(@"hh\:mm\:ss\.fff")}");
 						}
@@ -492,6 +499,8 @@ namespace SistemaComedor.Pages
             catch (Exception ex)
             {
 				ImprimirLogs($"Fin presionó botón calificar consumo --E-- Error calificando consumo: {Utility.FlattenException(ex)}");
+				timerLista?.Dispose();
+				timerMarcaciones?.Dispose();
 				timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
                 timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
                 listCalificacionConsum.IsEnabled = true;
@@ -638,8 +647,8 @@ namespace SistemaComedor.Pages
                 }
                 else
                 {
-                    ListaConsumo.IsVisible = visible;
-                    InicioIcon.IsVisible = !visible;
+                    ListaConsumo.IsVisible = !visible;
+                    InicioIcon.IsVisible = visible;
                 }
             });
         }

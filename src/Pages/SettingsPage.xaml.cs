@@ -31,8 +31,9 @@ namespace SistemaComedor.Pages
                     )
                     {
                         // Fields are trimmed before joining, so the reloaded values lose
-                        // surrounding whitespace.
-                        String connection = ($"{txtdirecc.Text.Trim()},{txtuser.Text.Trim()},{txtpass.Text.Trim()},{txtbbdd.Text.Trim()}");
+                        // surrounding whitespace. They are joined with the unit separator
+                        // (U+001F), which no entry holds, so a comma in a field is kept.
+                        String connection = ($"{txtdirecc.Text.Trim()}\u001F{txtuser.Text.Trim()}\u001F{txtpass.Text.Trim()}\u001F{txtbbdd.Text.Trim()}");
                         var encryptConnection = EncryptionHelper.Encrypt(connection);
                         DependencyService.Get<IOpenAppService>().SaveConnection(encryptConnection);
                         DependencyService.Get<IOpenAppService>().ToastMessage("Cadena de conexión guardada exitosamente!");
@@ -53,10 +54,11 @@ namespace SistemaComedor.Pages
             // An empty stored value means nothing was saved yet; the fields are then cleared.
             if (!getRecord.Equals(""))
             {
-                // The stored value is one comma-joined string of four parts in the order address,
-                // user, password, database, so the indices below depend on that order; any comma
-                // entered in a field shifts the split.
-                String[] split = EncryptionHelper.Decrypt(getRecord).Split(',');
+                // The stored value is one string of four parts in the order address, user,
+                // password, database, so the indices below depend on that order. It is joined
+                // with U+001F; a value saved before that was comma-joined and is split on commas.
+                String record = EncryptionHelper.Decrypt(getRecord);
+                String[] split = record.Split(record.Contains('\u001F') ? '\u001F' : ',');
 
                 txtdirecc.Text = split[0];
                 txtuser.Text = split[1];

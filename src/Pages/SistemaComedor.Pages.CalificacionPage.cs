@@ -180,7 +180,7 @@ namespace SistemaComedor.Pages
             {
                 PanelConsumoPage.ImprimirLogs("-- Inicio Registrando Calificaciones ws");
                 // The start and end times exist only for the duration written to the log.
-                TimeSpan start = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                TimeSpan start = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                 bool IsWifiEnabled = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
                 if (IsWifiEnabled)
                 {
@@ -189,9 +189,10 @@ namespace SistemaComedor.Pages
                         Uri uriRegistroOpcionCalificacion = new Uri(string.Format(PanelConsumoPage.urlServer + PanelConsumoPage.URLAPI + "RegistroOpcionCalificacion", string.Empty));
                         // Local time as zero-padded year-month-day hour:minute:second on a 24-hour
                         // clock, for example 9:04:03 becomes "09:04:03".
-                        var piFechaPedido = DateTime.Now.Year + "-" + DateTime.Now.Month.ToString().PadLeft(2, '0') + "-" + DateTime.Now.Day.ToString().PadLeft(2, '0') +
-                            " " + DateTime.Now.Hour.ToString().PadLeft(2, '0') + ":" + DateTime.Now.Minute.ToString().PadLeft(2, '0') +
-                            ":" + DateTime.Now.Second.ToString().PadLeft(2, '0');
+                        DateTime ahora = DateTime.Now;
+                        var piFechaPedido = ahora.Year + "-" + ahora.Month.ToString().PadLeft(2, '0') + "-" + ahora.Day.ToString().PadLeft(2, '0') +
+                            " " + ahora.Hour.ToString().PadLeft(2, '0') + ":" + ahora.Minute.ToString().PadLeft(2, '0') +
+                            ":" + ahora.Second.ToString().PadLeft(2, '0');
                         clienteRegistroCalificacion = new HttpClient();
                         // After 30 seconds the request is cancelled and surfaces as
                         // TaskCanceledException, which is logged and reported as false.
@@ -220,14 +221,14 @@ namespace SistemaComedor.Pages
                             if (!respuesta.Equals("-1"))
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Respuesta RegistroOpcionCalificacion ->" + respuesta);
-                                TimeSpan end = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                                TimeSpan end = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                                 TimeSpan duration = end - start;
                                 PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws demora: " + duration.ToString(@"hh\:mm\:ss\.fff"));
                             }
                             else
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion ->" + response.RequestMessage.ToString());
-                                TimeSpan end = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                                TimeSpan end = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                                 TimeSpan duration = end - start;
                                 PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws demora: " + duration.ToString(@"hh\:mm\:ss\.fff"));
                                 isOk = false;
@@ -236,7 +237,7 @@ namespace SistemaComedor.Pages
                         else
                         {
                             PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion ->" + response.RequestMessage.ToString());
-                            TimeSpan end = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                            TimeSpan end = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                             TimeSpan duration = end - start;
                             PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws demora: " + duration.ToString(@"hh\:mm\:ss\.fff"));
                             isOk = false;

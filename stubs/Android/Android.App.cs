@@ -34,7 +34,12 @@ namespace Android.App
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         // Nothing is inflated: the layout id is only kept.
         public void SetContentView(int layoutResID) => contentView = layoutResID;
-        public void Finish() => DeviceHost.Finish(this);
+        protected virtual void OnDestroy() { }
+        public void Finish()
+        {
+            DeviceHost.Finish(this);
+            DeviceHost.Post(OnDestroy);
+        }
         public void FinishAffinity() => DeviceHost.FinishAll();
         // Nothing asks the user here (Essentials answers from the manifest), so no answer comes back.
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }

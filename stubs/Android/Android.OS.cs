@@ -25,11 +25,18 @@ namespace Android.OS
 
     public class Handler : Java.Lang.Object
     {
+        // Bumped by RemoveCallbacksAndMessages: work posted before it no longer runs.
+        int generation;
+
         public bool PostDelayed(Action action, long delayMillis)
         {
-            DeviceHost.PostDelayed(action, delayMillis);
+            int posted = generation;
+            DeviceHost.PostDelayed(() => { if (posted == generation) action(); }, delayMillis);
             return true;
         }
+
+        // Only a null token (everything this handler posted) is used by the app.
+        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => generation++;
     }
 
     public static class Process

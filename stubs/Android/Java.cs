@@ -70,6 +70,12 @@ namespace Java.Lang
         readonly System.Diagnostics.Process p;
         internal Process(System.Diagnostics.Process p) { this.p = p; }
         public async Task<int> WaitForAsync() { await p.WaitForExitAsync(); return p.ExitCode; }
+        // Ends the child if it still runs and closes its pipes.
+        public void Destroy()
+        {
+            if (!p.HasExited) p.Kill();
+            p.Dispose();
+        }
     }
 }
 
@@ -84,6 +90,7 @@ namespace Java.IO
     {
         public static readonly string Separator = "/";
         static readonly DateTime Epoch = DateTime.UnixEpoch;
+        static readonly long MaxMillis = (long)(DateTime.MaxValue - Epoch).TotalMilliseconds;
 
         // Java drops repeated and trailing separators.
         public File(string pathname)
@@ -101,9 +108,10 @@ namespace Java.IO
         public long Length() => IsFile ? new SIO.FileInfo(Path).Length : 0;
         public long LastModified() => Exists() ? (long)(SIO.File.GetLastWriteTimeUtc(Path) - Epoch).TotalMilliseconds : 0;
 
+        // As in Java, a time past what the file system keeps is clamped by it, not refused.
         public bool SetLastModified(long time)
         {
-            try { SIO.File.SetLastWriteTimeUtc(Path, Epoch.AddMilliseconds(time)); return true; }
+            try { SIO.File.SetLastWriteTimeUtc(Path, time >= MaxMillis ? DateTime.MaxValue : Epoch.AddMilliseconds(time)); return true; }
             catch (Exception) { return false; }
         }
 

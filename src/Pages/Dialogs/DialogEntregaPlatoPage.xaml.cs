@@ -86,8 +86,9 @@ namespace SistemaComedor.Pages.Dialogs
             {
                 PanelConsumoPage.ImprimirLogs("- Inicio envía opción entregada");
                 // The loading state disables all three buttons so that close, cancel or a second
-                // confirm cannot run during the request. The countdown keeps running, though, and
-                // can still close the popup mid-request.
+                // confirm cannot run during the request, and the countdown stops so that it cannot
+                // close the popup mid-request. A failure starts it again where it was.
+                timerEspera?.Dispose();
                 loadingConfirmar.IsVisible = true;
                 btnConfirmarConsumo.IsEnabled = false;
                 btnCerrar.IsEnabled = false;
@@ -100,8 +101,8 @@ namespace SistemaComedor.Pages.Dialogs
                     bool status = await actualizarEstadoConsumo();
                     if (status)
                     {
-                        // The timer is stopped only on success. On failure the countdown continues
-                        // and will close the dialog when it reaches zero.
+                        // On success the countdown stays stopped. On failure it goes on and will
+                        // close the dialog when it reaches zero.
                         if (timerEspera != null)
                         {
                             timerEspera.Dispose();
@@ -121,6 +122,7 @@ namespace SistemaComedor.Pages.Dialogs
                     {
                         // On failure the buttons and confirm label are restored so the user can
                         // retry or close.
+                        timerEspera = new System.Threading.Timer((_) => TiempoEspera(), null, 1000, -1);
                         loadingConfirmar.IsVisible = false;
                         btnConfirmarConsumo.IsEnabled = true;
                         btnCerrar.IsEnabled = true;
@@ -134,6 +136,7 @@ namespace SistemaComedor.Pages.Dialogs
                 }
                 catch (Exception ex)
                 {
+                    timerEspera = new System.Threading.Timer((_) => TiempoEspera(), null, 1000, -1);
                     loadingConfirmar.IsVisible = false;
                     btnConfirmarConsumo.IsEnabled = true;
                     btnCerrar.IsEnabled = true;
@@ -201,9 +204,9 @@ namespace SistemaComedor.Pages.Dialogs
             try
             {
                 PanelConsumoPage.ImprimirLogs("-- Inicio actualizando estado consumo ws");
-                // The time is formatted with hh, the 12-hour clock, so a request that crosses
-                // 12:59 to 01:00 yields a negative elapsed time in the log.
-                TimeSpan _now = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                // The time is formatted with HH, the 24-hour clock, so only a request that crosses
+                // midnight yields a negative elapsed time in the log.
+                TimeSpan _now = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                 bool isWifiEnabled = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
                 // With Wi-Fi off, no request is made and false is returned, so the dialog stays
                 // open for a retry.
@@ -217,9 +220,10 @@ namespace SistemaComedor.Pages.Dialogs
                         // placeholder.
                         Uri url = new Uri(String.Format(PanelConsumoPage.urlServer + PanelConsumoPage.URLAPI + "ActualizaEstadoConsumo", string.Empty));
                         // Builds the local time as yyyy-MM-dd HH:mm:ss with zero padding, for
-                        // example 2024-03-05 07:04:09. DateTime.Now is read separately for each
-                        // part, so the parts can straddle a second or day boundary.
-                        string current = DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString().PadLeft(2, '0') + "-" + DateTime.Now.Day.ToString().PadLeft(2, '0') + " " + DateTime.Now.Hour.ToString().PadLeft(2, '0') + ":" + DateTime.Now.Minute.ToString().PadLeft(2, '0') + ":" + DateTime.Now.Second.ToString().PadLeft(2, '0');
+                        // example 2024-03-05 07:04:09. The clock is read once, so all parts are of
+                        // the same instant.
+                        DateTime ahora = DateTime.Now;
+                        string current = ahora.Year.ToString() + "-" + ahora.Month.ToString().PadLeft(2, '0') + "-" + ahora.Day.ToString().PadLeft(2, '0') + " " + ahora.Hour.ToString().PadLeft(2, '0') + ":" + ahora.Minute.ToString().PadLeft(2, '0') + ":" + ahora.Second.ToString().PadLeft(2, '0');
 
                         // A new client is created per call and disposed in finally. Its 30-second
                         // timeout surfaces as TaskCanceledException, which is logged and returns
@@ -252,14 +256,14 @@ namespace SistemaComedor.Pages.Dialogs
                             if (!dataString.Equals("-1"))
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Respuesta ActualizaEstadoConsumo -> " + dataString);
-                                TimeSpan _now2 = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                                TimeSpan _now2 = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                                 var tiempoProceso = _now2 - _now;
                                 PanelConsumoPage.ImprimirLogs("-- Fin actualizando estado consumo ws demora: " + tiempoProceso.ToString(@"hh\:mm\:ss\.fff"));
                             }
                             else
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Error ActualizaEstadoConsumo -> " + response.RequestMessage.ToString());
-                                TimeSpan _now2 = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                                TimeSpan _now2 = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                                 var tiempoProceso = _now2 - _now;
                                 PanelConsumoPage.ImprimirLogs("-- Fin actualizando estado consumo ws demora: " + tiempoProceso.ToString(@"hh\:mm\:ss\.fff"));
                                 isOk = false;
@@ -268,7 +272,7 @@ namespace SistemaComedor.Pages.Dialogs
                         }
                         else
                         {
-                            TimeSpan _now2 = TimeSpan.Parse(DateTime.Now.ToString(@"hh\:mm\:ss\.fff"));
+                            TimeSpan _now2 = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                             var tiempoProceso = _now2 - _now;
                             PanelConsumoPage.ImprimirLogs("-- Fin actualizando estado consumo ws demora: " + tiempoProceso.ToString(@"hh\:mm\:ss\.fff") + " --E-- " + response.RequestMessage.ToString());
                             isOk = false;

@@ -1,6 +1,7 @@
 using SistemaComedor.Class;
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -68,11 +69,13 @@ namespace SistemaComedor.Pages.Dialogs
 
             modosView = new ObservableCollection<ModesClass>();
 
-            // Only the row whose ID equals option starts highlighted. A null or unknown option
-            // highlights none.
+            // Only the row whose ID equals option starts highlighted, and it is the choice that
+            // Confirmar returns until another row is tapped. A null or unknown option highlights
+            // none.
             modosView.Add(new ModesClass() { ID = "0", Modo = "Asistencia", Icono = "\xEE52", Selected = option == "0" });
             modosView.Add(new ModesClass() { ID = "1", Modo = "Catering", Icono = "\xEE63", Selected = option == "1" });
             modosView.Add(new ModesClass() { ID = "2", Modo = "Calificación", Icono = "\xEDD9", Selected = option == "2" }) ;
+            itemModes = modosView.FirstOrDefault(m => m.Selected);
            
 
 
