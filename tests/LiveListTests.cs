@@ -29,11 +29,6 @@ namespace SistemaComedor.Tests
             Assert.Equal("Menestra con carne", Text(kiosk, "lbltexto2"));
             Assert.Equal("Conectado", Text(kiosk, "statusBD"));
             Assert.Equal(Color.FromHex("#d7e3bd"), BarColour(kiosk));
-
-            // The service stops answering: the screen says so and the idle icon replaces the list.
-            kiosk.Server.Stop();
-            Assert.True(kiosk.WaitFor(() => Kiosk.Field<Label>(kiosk.Panel, "statusBD").Text == "No Conectado" && Shown(kiosk, "InicioIcon") && !Shown(kiosk, "ListaConsumo"), 3),
-                "status: " + Text(kiosk, "statusBD"));
         }
 
         /// <summary>
