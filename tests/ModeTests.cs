@@ -39,6 +39,13 @@ namespace SistemaComedor.Tests
 
         static CheckIn Of(Kiosk kiosk, int secuencial) => kiosk.Server.CheckIns.Single(c => c.Secuencial == secuencial);
 
+        const string RatingRefused = "Toast: No se realizó el registro de su calificación, intente nuevamente.";
+
+        /// <summary>Rated elsewhere in the meantime: the server then refuses the kiosk's rating.</summary>
+        static void RateElsewhere(Kiosk kiosk, int secuencial) =>
+            Assert.Equal("1", kiosk.Server.Invoke("RegistroOpcionCalificacion", new Dictionary<string, string>
+                { ["empresa"] = "EMPRESA1", ["usuario"] = "101", ["opcion"] = "1", ["secuencial_tran"] = secuencial.ToString(), ["motivo"] = "0" }).Body);
+
         static void Deliver(Kiosk kiosk, int secuencial) =>
             Assert.Equal("1", kiosk.Server.Invoke("ActualizaEstadoConsumo", new Dictionary<string, string>
                 { ["empresa"] = "EMPRESA1", ["idemp"] = "101", ["secuencial_tran"] = secuencial.ToString() }).Body);
@@ -207,20 +214,17 @@ namespace SistemaComedor.Tests
             var seq = kiosk.Marcar(Ana);
             Deliver(kiosk, seq);
             var button = RowButton(kiosk, "2");
-            // Rated elsewhere in the meantime: the server refuses a second rating.
-            Assert.Equal("1", kiosk.Server.Invoke("RegistroOpcionCalificacion", new Dictionary<string, string>
-                { ["empresa"] = "EMPRESA1", ["usuario"] = "101", ["opcion"] = "1", ["secuencial_tran"] = seq.ToString(), ["motivo"] = "0" }).Body);
+            RateElsewhere(kiosk, seq);
             Click(kiosk, button);
             var rating = kiosk.WaitPopup<CalificacionPage>();
             var ratings = kiosk.El<ListView>(rating, "listViewCalificacionesText");
 
-            const string refused = "Toast: No se realizó el registro de su calificación, intente nuevamente.";
             kiosk.TapRow(ratings, 1);
-            Assert.True(kiosk.WaitFor(() => kiosk.Output.Contains(refused) && ratings.IsEnabled && kiosk.TopPopup == rating, 5), "the refused rating does not leave the list enabled");
+            Assert.True(kiosk.WaitFor(() => kiosk.Output.Contains(RatingRefused) && ratings.IsEnabled && kiosk.TopPopup == rating, 5), "the refused rating does not leave the list enabled");
             Assert.Equal("1", Of(kiosk, seq).Rating.ID);
 
             kiosk.TapRow(ratings, 1);
-            Assert.True(kiosk.WaitFor(() => kiosk.Output.Split(refused).Length == 3, 5), "the same rating is not sent again");
+            Assert.True(kiosk.WaitFor(() => kiosk.Output.Split(RatingRefused).Length == 3, 5), "the same rating is not sent again");
         }
 
         [Fact]
@@ -233,15 +237,12 @@ namespace SistemaComedor.Tests
             kiosk.TapRow(kiosk.El<ListView>(kiosk.WaitPopup<CalificacionPage>(), "listViewCalificacionesText"), 3);
             var motivo = kiosk.WaitPopup<MotivoPage>();
             var reasons = kiosk.El<ListView>(motivo, "listViewMotivoText");
-            // Rated elsewhere in the meantime: the server refuses the rating with its reason.
-            Assert.Equal("1", kiosk.Server.Invoke("RegistroOpcionCalificacion", new Dictionary<string, string>
-                { ["empresa"] = "EMPRESA1", ["usuario"] = "101", ["opcion"] = "1", ["secuencial_tran"] = seq.ToString(), ["motivo"] = "0" }).Body);
+            RateElsewhere(kiosk, seq);
 
-            const string refused = "Toast: No se realizó el registro de su calificación, intente nuevamente.";
             kiosk.TapRow(reasons, 1);
-            Assert.True(kiosk.WaitFor(() => kiosk.Output.Contains(refused) && reasons.IsEnabled && kiosk.TopPopup == motivo, 5), "the refused reason does not leave the list enabled");
+            Assert.True(kiosk.WaitFor(() => kiosk.Output.Contains(RatingRefused) && reasons.IsEnabled && kiosk.TopPopup == motivo, 5), "the refused reason does not leave the list enabled");
             kiosk.TapRow(reasons, 1);
-            Assert.True(kiosk.WaitFor(() => kiosk.Output.Split(refused).Length == 3, 5), "the same reason is not sent again");
+            Assert.True(kiosk.WaitFor(() => kiosk.Output.Split(RatingRefused).Length == 3, 5), "the same reason is not sent again");
         }
 
         /// <summary>
