@@ -1,344 +1,499 @@
+using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
 using System.Net.Http;
-using SistemaComedor.Pages.CustomViews;
-using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Enums;
-using Rg.Plugins.Popup.Pages;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Rg.Plugins.Popup.Extensions;
+using SistemaComedor.Class;
+using SistemaComedor.Class.Interfaces;
 using Xamarin.Forms;
-using Xamarin.Forms.StyleSheets;
-using Xamarin.Forms.Xaml;
-
 
 namespace SistemaComedor.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class CalificacionPage : PopupPage
+    /// <summary>
+    ///     Esta Página se muestra después de hacer un cosumo exitoso o fallido
+    ///     donde se obtiene la información del consumo exitoso
+    /// </summary>
+
+    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("C:\\Users\\devuser\\Documents\\StylesConsumo\\SistemaComedor\\SistemaComedor\\SistemaComedor\\Pages\\CalificacionPage.xaml")]
+    public partial class CalificacionPage : global::Rg.Plugins.Popup.Pages.PopupPage
     {
-        private Label btnCerrar;
-        private Label stklMensaje;
-        private ListView listViewCalificacionesText;
-        private Label timeCalif;
-        private RoundedCornerView btnCalificarConsumo;
-        private Label lblcalificar;
-        private Label Iconcalificar;
-        private ActivityIndicator loadingCalificar;
-        private RoundedCornerView btnCancelar;
-
-        /// <summary>
-        /// Builds the popup in code; the rating list, the Rate button's container and the loading
-        /// indicator start hidden, and the Rate button starts disabled.
-        /// </summary>
-        private void InitializeComponent()
+        readonly System.Action<ItemCalificacion> setResultAction;
+        ItemCalificacion itemCalificacionSelected = null;
+        public ConsumoObjectClass actualEmpleado;
+        HttpClient clienteRegistroCalificacion = null;
+        HttpClient clientMotivos = null;
+        string AndroidId = null;
+        private int _SecondsElapsed = 0;
+        private bool isCalifNum = false;
+        private bool isBadCalif = false;
+        public ICommand CloseDialog => new Command(CloseDialogEvent);
+        public ICommand CalificarCommand => new Command(CalificarCommandEvent);
+        public string concepto { get; set; }
+        public string id_dispositivo;
+        public ObservableCollection<ItemCalificacion> ListCalification = new ObservableCollection<ItemCalificacion>();
+        public int SecondsElapsed
         {
-            var resources = new ResourceDictionary();
-            resources.Add("optionToConceptConverter", new OptionToConceptConverter());
-            resources.Add("optionToWordsColorConverter", new OptionToWordsColorConverter());
-            resources.Add("selectedToColorConverter", new SelectedToColorConverter());
+            get => _SecondsElapsed;
+            set { _SecondsElapsed = value; }
+        }
+        System.Threading.Timer timerEspera;
 
-            var labelsSize = new OnIdiom<double> { Phone = 15d, Tablet = 30d };
-            resources.Add("LabelsSize", labelsSize);
-            var labelEncabezado = new Style(typeof(Label));
-            labelEncabezado.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = (double)labelsSize });
-            resources.Add("LabelEncabezado", labelEncabezado);
-
-            var labelsSizeIcon = new OnIdiom<double> { Phone = 25d, Tablet = 40d };
-            resources.Add("LabelsSizeIcon", labelsSizeIcon);
-            var labelEncabezadoIcon = new Style(typeof(Label));
-            labelEncabezadoIcon.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = (double)labelsSizeIcon });
-            resources.Add("LabelEncabezadoIcon", labelEncabezadoIcon);
-
-            var rowStyleSize = new OnIdiom<int> { Phone = 50, Tablet = 95 };
-            resources.Add("RowStyleSize", rowStyleSize);
-            var rowHeightStyle = new Style(typeof(ListView));
-            rowHeightStyle.Setters.Add(new Setter { Property = ListView.RowHeightProperty, Value = (int)rowStyleSize });
-            rowHeightStyle.Setters.Add(new Setter { Property = ListView.SeparatorVisibilityProperty, Value = SeparatorVisibility.None });
-            resources.Add("RowHeightStyle", rowHeightStyle);
-
-            var labelsSizeList = new OnIdiom<double> { Phone = 15d, Tablet = 35d };
-            resources.Add("LabelsSizeList", labelsSizeList);
-            var labelList = new Style(typeof(Label));
-            labelList.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = (double)labelsSizeList });
-            resources.Add("LabelList", labelList);
-
-            var roudBckgList = new OnIdiom<double> { Phone = 10d, Tablet = 5d };
-            resources.Add("roudBckgList", roudBckgList);
-            var roundedList = new Style(typeof(RoundedCornerView));
-            roundedList.Setters.Add(new Setter { Property = RoundedCornerView.RoundedCornerRadiusProperty, Value = (double)roudBckgList });
-            resources.Add("RoundedList", roundedList);
-
-            var labelsSizeTime = new OnIdiom<double> { Phone = 14d, Tablet = 30d };
-            resources.Add("LabelsSizeTime", labelsSizeTime);
-            var labelTimeout = new Style(typeof(Label));
-            labelTimeout.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = (double)labelsSizeTime });
-            resources.Add("LabelTimeout", labelTimeout);
-
-            var labelsSizeBtns = new OnIdiom<double> { Phone = 18d, Tablet = 40d };
-            resources.Add("LabelsSizeBtns", labelsSizeBtns);
-            var labelBtns = new Style(typeof(Label));
-            labelBtns.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = (double)labelsSizeBtns });
-            resources.Add("LabelBtns", labelBtns);
-
-            var roudBckgBtns = new OnIdiom<double> { Phone = 10d, Tablet = 5d };
-            resources.Add("roudBckgBtns", roudBckgBtns);
-            var roundedBtns = new Style(typeof(RoundedCornerView));
-            roundedBtns.Setters.Add(new Setter { Property = RoundedCornerView.RoundedCornerRadiusProperty, Value = (double)roudBckgBtns });
-            resources.Add("RoundedBtns", roundedBtns);
-
-            var spacingSize1 = new OnIdiom<Thickness> { Phone = new Thickness(0d, 5d), Tablet = new Thickness(0d, 20d) };
-            resources.Add("SpacingSize1", spacingSize1);
-            var spacing1 = new Style(typeof(StackLayout));
-            spacing1.Setters.Add(new Setter { Property = View.MarginProperty, Value = (Thickness)spacingSize1 });
-            resources.Add("Spacing1", spacing1);
-
-            var spacingSize2 = new OnIdiom<Thickness> { Phone = new Thickness(10d, 0d), Tablet = new Thickness(30d, 0d) };
-            resources.Add("SpacingSize2", spacingSize2);
-            var spacing2 = new Style(typeof(StackLayout));
-            spacing2.Setters.Add(new Setter { Property = View.MarginProperty, Value = (Thickness)spacingSize2 });
-            resources.Add("Spacing2", spacing2);
-
-            resources.Add(StyleSheet.FromResource("Assets/stylesDialogs.css", typeof(CalificacionPage).Assembly));
-            Resources = resources;
-
-            Animation = new ScaleAnimation
+        public CalificacionPage(ConsumoObjectClass actualEmp, ObservableCollection<ItemCalificacion> optionsCalificacion, string iddispo, System.Action<ItemCalificacion> setAction)
+        {
+            InitializeComponent();
+            AndroidId = DependencyService.Get<IOpenAppService>().GetAndroidId();
+            actualEmpleado = actualEmp;
+            setResultAction = setAction;
+            id_dispositivo = iddispo;
+            // A tap outside the popup must not dismiss it, for the same reason as the back button.
+            this.CloseWhenBackgroundIsClicked = false;
+            // Keeps one option per Tipo. Ordering inside a group is by the grouping key itself, so
+            // every element ties and the stable OrderBy keeps source order: the first option of
+            // each Tipo wins. With Tipo A, A, B, the first A and the B remain.
+            IEnumerable<ItemCalificacion> distinctElements = optionsCalificacion
+                  .GroupBy(x => x.Tipo)
+                  .Select(g => g.OrderBy(
+                      e => e.Tipo)
+                      .First()
+                  );
+            foreach (ItemCalificacion item in distinctElements)
             {
-                PositionIn = MoveAnimationOptions.Center,
-                PositionOut = MoveAnimationOptions.Center,
-                ScaleIn = 1.2,
-                ScaleOut = 0.8,
-                DurationIn = 400,
-                DurationOut = 300,
-                EasingIn = Easing.SinOut,
-                EasingOut = Easing.SinIn,
-                HasBackgroundAnimation = true
-            };
-
-            // Header with the close icon
-            btnCerrar = new Label
+                ListCalification.Add(item);
+            }
+            listViewCalificacionesText.ItemsSource = ListCalification;
+            listViewCalificacionesText.IsVisible = true;
+            PanelConsumoPage.ImprimirLogs("Inicio cuadro de diálogo Calificación consumo");
+            PanelConsumoPage.ImprimirLogs("- Inicio cuenta regresiva Calificación consumo");
+            // The timeout is read as whole seconds; int.Parse throws here if the value is not
+            // numeric, before the popup is usable. With "30", the label starts at 30 and the popup
+            // closes on the tick after it reaches 0, about 31 seconds after opening.
+            int timeOut = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeoutOptions());//TIMEOUT
+            this.timeCalif.Text = "Tiempo de espera: " + timeOut.ToString() + " seg.";
+            SecondsElapsed = timeOut;
+            // One-shot timer: the due time is 1000 ms and the period is -1 (no repeat). Each tick
+            // creates the next timer, so the countdown advances once per second. The callback runs
+            // on a thread-pool thread, not the UI thread.
+            timerEspera = new System.Threading.Timer((_) =>
             {
-                Text = "\uEE1C",
-                HorizontalTextAlignment = TextAlignment.Center,
-                FontFamily = "iconmoon",
-                Padding = new Thickness(5d),
-                TextColor = Color.FromRgb(168, 169, 173),
-                Style = labelEncabezadoIcon
-            };
-            var closeTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            closeTap.SetBinding(TapGestureRecognizer.CommandProperty, "CloseDialog");
-            btnCerrar.GestureRecognizers.Add(closeTap);
-
-            var closeContainer = new StackLayout
-            {
-                HorizontalOptions = LayoutOptions.EndAndExpand,
-                VerticalOptions = LayoutOptions.CenterAndExpand
-            };
-            closeContainer.Children.Add(btnCerrar);
-            var headerRow = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
-            headerRow.Children.Add(closeContainer);
-
-            // Prompt
-            stklMensaje = new Label
-            {
-                Text = "Realice la calificación de su consumo:",
-                FontFamily = "montserratlight",
-                Style = labelEncabezado
-            };
-            var messageContainer = new StackLayout
-            {
-                HorizontalOptions = LayoutOptions.CenterAndExpand,
-                VerticalOptions = LayoutOptions.CenterAndExpand
-            };
-            messageContainer.Children.Add(stklMensaje);
-            var messageRow = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, Style = spacing1 };
-            messageRow.Children.Add(messageContainer);
-
-            // Rating options
-            listViewCalificacionesText = new ListView
-            {
-                SelectionMode = ListViewSelectionMode.None,
-                IsVisible = false,
-                Style = rowHeightStyle,
-                ItemTemplate = CrearPlantillaOpcion()
-            };
-            listViewCalificacionesText.ItemTapped += ListView_Selected;
-            var listRow = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, Style = spacing2 };
-            listRow.Children.Add(listViewCalificacionesText);
-
-            // Countdown
-            timeCalif = new Label
-            {
-                HorizontalTextAlignment = TextAlignment.Center,
-                FontFamily = "montserratlight",
-                Style = labelTimeout
-            };
-            var timeContainer = new StackLayout
-            {
-                HorizontalOptions = LayoutOptions.CenterAndExpand,
-                VerticalOptions = LayoutOptions.CenterAndExpand
-            };
-            timeContainer.Children.Add(timeCalif);
-            var timeRow = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, Style = spacing1 };
-            timeRow.Children.Add(timeContainer);
-
-            // Rate button
-            lblcalificar = new Label
-            {
-                Text = "Calificar",
-                FontFamily = "montserratlight",
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                VerticalOptions = LayoutOptions.Center,
-                HorizontalTextAlignment = TextAlignment.Center,
-                Style = labelBtns
-            };
-            Iconcalificar = new Label
-            {
-                Text = "\uEB7B",
-                FontFamily = "iconmoon",
-                HorizontalOptions = LayoutOptions.End,
-                VerticalOptions = LayoutOptions.Center,
-                Margin = new Thickness(0d, 0d, 5d, 0d),
-                Style = labelBtns
-            };
-            var loadingScale = new OnPlatform<double>();
-            loadingScale.Platforms.Add(new On { Platform = new List<string> { "Android" }, Value = 0.5 });
-            loadingCalificar = new ActivityIndicator
-            {
-                IsVisible = false,
-                Opacity = 0d,
-                IsRunning = true,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                VerticalOptions = LayoutOptions.Fill,
-                Color = Color.White,
-                Scale = (double)loadingScale
-            };
-            var rateContent = new StackLayout
-            {
-                Orientation = StackOrientation.Horizontal,
-                Padding = new Thickness(5d),
-                VerticalOptions = LayoutOptions.Fill
-            };
-            rateContent.StyleClass = new List<string> { "buttonpositive" };
-            rateContent.Children.Add(lblcalificar);
-            rateContent.Children.Add(Iconcalificar);
-            rateContent.Children.Add(loadingCalificar);
-
-            btnCalificarConsumo = new RoundedCornerView
-            {
-                VerticalOptions = LayoutOptions.FillAndExpand,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                Margin = new Thickness(5d),
-                IsEnabled = false,
-                Style = roundedBtns
-            };
-            var rateTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            rateTap.SetBinding(TapGestureRecognizer.CommandProperty, "CalificarCommand");
-            btnCalificarConsumo.GestureRecognizers.Add(rateTap);
-            btnCalificarConsumo.Children.Add(rateContent);
-
-            var rateContainer = new StackLayout
-            {
-                VerticalOptions = LayoutOptions.FillAndExpand,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                IsVisible = false
-            };
-            rateContainer.Children.Add(btnCalificarConsumo);
-
-            // Cancel button
-            var cancelLabel = new Label
-            {
-                Text = "Cancelar",
-                FontFamily = "montserratlight",
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                VerticalOptions = LayoutOptions.Center,
-                HorizontalTextAlignment = TextAlignment.Center,
-                Style = labelBtns
-            };
-            var cancelIcon = new Label
-            {
-                Text = "\uEE1B",
-                FontFamily = "iconmoon",
-                HorizontalOptions = LayoutOptions.End,
-                VerticalOptions = LayoutOptions.Center,
-                Margin = new Thickness(0d, 0d, 5d, 0d),
-                Style = labelBtns
-            };
-            var cancelContent = new StackLayout
-            {
-                Orientation = StackOrientation.Horizontal,
-                Padding = new Thickness(5d),
-                VerticalOptions = LayoutOptions.Fill
-            };
-            cancelContent.StyleClass = new List<string> { "buttonnegative" };
-            cancelContent.Children.Add(cancelLabel);
-            cancelContent.Children.Add(cancelIcon);
-
-            btnCancelar = new RoundedCornerView
-            {
-                VerticalOptions = LayoutOptions.FillAndExpand,
-                HorizontalOptions = LayoutOptions.CenterAndExpand,
-                Margin = new Thickness(5d),
-                Style = roundedBtns
-            };
-            var cancelTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            cancelTap.SetBinding(TapGestureRecognizer.CommandProperty, "CloseDialog");
-            btnCancelar.GestureRecognizers.Add(cancelTap);
-            btnCancelar.Children.Add(cancelContent);
-
-            var buttonsRow = new StackLayout
-            {
-                Orientation = StackOrientation.Horizontal,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                Style = spacing2
-            };
-            buttonsRow.Children.Add(rateContainer);
-            buttonsRow.Children.Add(btnCancelar);
-
-            // Dialog body
-            var body = new StackLayout
-            {
-                HorizontalOptions = LayoutOptions.CenterAndExpand,
-                VerticalOptions = LayoutOptions.CenterAndExpand
-            };
-            body.Children.Add(headerRow);
-            body.Children.Add(messageRow);
-            body.Children.Add(listRow);
-            body.Children.Add(timeRow);
-            body.Children.Add(buttonsRow);
-
-            var frame = new Frame
-            {
-                HasShadow = true,
-                Padding = new Thickness(10d),
-                Content = body
-            };
-            frame.StyleClass = new List<string> { "backgroundDialogs" };
-
-            var frameContainer = new StackLayout
-            {
-                VerticalOptions = LayoutOptions.Center,
-                HorizontalOptions = LayoutOptions.Center
-            };
-            frameContainer.Children.Add(frame);
-
-            var root = new StackLayout
-            {
-                Padding = new Thickness(20d),
-                VerticalOptions = LayoutOptions.Center,
-                HorizontalOptions = LayoutOptions.Center
-            };
-            root.Children.Add(frameContainer);
-
-            Content = root;
+                TiempoEspera();
+            }, null, 1000, -1);
+            this.BindingContext = this;
         }
 
         /// <summary>
-        /// Tapping outside the popup runs CloseDialog before the base handler, so it behaves like
-        /// the close icon and Cancel.
+        /// Counts down one second per call and re-arms itself. At zero it reports a null result and
+        /// closes the popup, the same outcome as the close button.
         /// </summary>
-        protected override void OnBackgroundClicked()
+        private async void TiempoEspera()
         {
-            this.CloseDialog.Execute(null);
-            base.OnBackgroundClicked();
+            if (SecondsElapsed > 0)
+            {
+                Console.WriteLine("Tiempo: " + SecondsElapsed);
+                SecondsElapsed--;
+                // Controls may only be changed on the main thread, and this method is entered from
+                // the timer thread, so the label update is marshalled.
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    this.timeCalif.Text = "Tiempo de espera: " + SecondsElapsed.ToString() + " seg.";
+                });
+                timerEspera.Dispose();
+                timerEspera = new System.Threading.Timer((_) =>
+                {
+                    TiempoEspera();
+                }, null, 1000, -1);
+            }
+            else
+            {
+                if(timerEspera != null)
+                    timerEspera.Dispose();
+                PanelConsumoPage.ImprimirLogs("- Fin cuenta regresiva Calificación consumo (cierra en tiempo 0)");
+                PanelConsumoPage.ImprimirLogs("Fin cuadro de diálogo Calificación consumo");
+                timerEspera.Dispose();
+                // A null result tells the caller that no rating was chosen.
+                setResultAction?.Invoke(null);
+                await Navigation.PopPopupAsync().ConfigureAwait(true);
+            }
+        }
 
+        /// <summary>
+        /// Returning true consumes the hardware back button, so the popup leaves only through the
+        /// countdown, the close buttons or a rating.
+        /// </summary>
+        protected override bool OnBackButtonPressed() => true;
+
+        //evento binding para opción seleccionada.
+        private void ListView_Selected(object sender, ItemTappedEventArgs e)
+        {
+            PanelConsumoPage.ImprimirLogs("- Inicio escoge y envia calificación");
+            if (e.Item == null)
+                return;  //nada que hacer
+
+            ItemCalificacion Selected = e.Item as ItemCalificacion;
+            // The first tap stores the choice and enables the rate button.
+            if (itemCalificacionSelected == null)
+            {
+                itemCalificacionSelected = Selected;
+                this.btnCalificarConsumo.IsEnabled = true;
+            }
+            else
+            {
+                // Tapping the option that is already selected does nothing and does not send it
+                // again.
+                if (Selected.ID.Equals(itemCalificacionSelected.ID))
+                    return;
+                else
+                    itemCalificacionSelected = Selected;
+            }
+            foreach (ItemCalificacion iten in ListCalification)
+            {
+                if (iten != Selected)
+                {
+                    iten.Selected = false;
+                }
+                else
+                {
+                    iten.Selected = true;
+                }
+            }
+            // Resetting ItemsSource forces the list to redraw, so the changed Selected flags
+            // become visible.
+            listViewCalificacionesText.ItemsSource = null;
+            listViewCalificacionesText.ItemsSource = ListCalification;
+            // The list stays disabled while the rating is sent, so a second tap cannot start a
+            // parallel send. Every failure path below turns it back on.
+            listViewCalificacionesText.IsEnabled = false;
+            EnviarCalificacion();
+        }
+
+        /// <summary>
+        /// Posts the chosen option and returns true only when the server accepts it. No Wi-Fi, an
+        /// invalid server URL, a non-success status, a "-1" body, a timeout or any exception all
+        /// return false. Nothing is thrown to the caller.
+        /// </summary>
+        private async Task<bool> setCalificacion(string option)
+        {
+            bool isOk = true;
+            try
+            {
+                PanelConsumoPage.ImprimirLogs("-- Inicio Registrando Calificaciones ws");
+                // The start and end times exist only for the duration written to the log.
+                TimeSpan start = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
+                bool IsWifiEnabled = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
+                if (IsWifiEnabled)
+                {
+                    if (validUrl(PanelConsumoPage.urlServer))
+                    {
+                        Uri uriRegistroOpcionCalificacion = new Uri(string.Format(PanelConsumoPage.urlServer + PanelConsumoPage.URLAPI + "RegistroOpcionCalificacion", string.Empty));
+                        // Local time as zero-padded year-month-day hour:minute:second on a 24-hour
+                        // clock, for example 9:04:03 becomes "09:04:03".
+                        DateTime ahora = DateTime.Now;
+                        var piFechaPedido = ahora.Year + "-" + ahora.Month.ToString().PadLeft(2, '0') + "-" + ahora.Day.ToString().PadLeft(2, '0') +
+                            " " + ahora.Hour.ToString().PadLeft(2, '0') + ":" + ahora.Minute.ToString().PadLeft(2, '0') +
+                            ":" + ahora.Second.ToString().PadLeft(2, '0');
+                        clienteRegistroCalificacion = new HttpClient();
+                        // After 30 seconds the request is cancelled and surfaces as
+                        // TaskCanceledException, which is logged and reported as false.
+                        clienteRegistroCalificacion.Timeout = TimeSpan.FromSeconds(30);
+                        var values = new Dictionary<string, string>
+                        {
+                            { "empresa", PanelConsumoPage.empresa },
+                            { "fecha", piFechaPedido },
+                            { "idMovil", AndroidId },
+                            { "usuario", actualEmpleado.id_emp },
+                            { "opcion", option },
+                            { "secuencial_tran", actualEmpleado.secuencial_transaccion.ToString() },
+                            { "motivo", "0" }
+                        };
+                        var items = values.Select(kvp => kvp.Key + ": " + kvp.Value.ToString());
+                        Console.WriteLine(string.Format("SistemaComedor {0}", "Parametros ->" + string.Join(",", items.ToArray())));
+                        var formDataCalificacion = new MultipartFormDataContent();
+                        var urlRegistroProducto = new FormUrlEncodedContent(values);
+                        formDataCalificacion.Add(urlRegistroProducto);
+                        HttpResponseMessage response = await clienteRegistroCalificacion.PostAsync(uriRegistroOpcionCalificacion, urlRegistroProducto);
+                        if (response.IsSuccessStatusCode)
+                        {
+                            var respuesta = await response.Content.ReadAsStringAsync();
+                            // The server can answer a success status and still reject the rating
+                            // by returning "-1" as the body.
+                            if (!respuesta.Equals("-1"))
+                            {
+                                PanelConsumoPage.ImprimirLogs("-- Respuesta RegistroOpcionCalificacion ->" + respuesta);
+                                TimeSpan end = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
+                                TimeSpan duration = end - start;
+                                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws demora: " + duration.ToString(@"hh\:mm\:ss\.fff"));
+                            }
+                            else
+                            {
+                                PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion ->" + response.RequestMessage.ToString());
+                                TimeSpan end = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
+                                TimeSpan duration = end - start;
+                                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws demora: " + duration.ToString(@"hh\:mm\:ss\.fff"));
+                                isOk = false;
+                            }
+                        }
+                        else
+                        {
+                            PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion ->" + response.RequestMessage.ToString());
+                            TimeSpan end = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
+                            TimeSpan duration = end - start;
+                            PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws demora: " + duration.ToString(@"hh\:mm\:ss\.fff"));
+                            isOk = false;
+                        }
+                    }
+                    else
+                    {
+                        isOk = false;
+                        PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws --E-- Url inválida");
+                    }
+                }
+                else
+                {
+                    isOk = false;
+                    PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws --E-- Sin internet");
+                }
+            }
+            catch (TaskCanceledException e)
+            {
+                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws --E-- " + Utility.FlattenException(e));
+                isOk = false;
+            }
+            catch (Exception e)
+            {
+                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Calificaciones ws --E-- " + Utility.FlattenException(e));
+                isOk = false;
+            }
+            finally
+            {
+                // A new client is created for each call and disposed here, whichever path was
+                // taken.
+                if(clienteRegistroCalificacion != null)
+                    clienteRegistroCalificacion.Dispose();
+            }
+            return isOk;
+        }
+
+        /// <summary>
+        /// Método que valida que la url sea de tipo link
+        ///  <param name="url"></param>
+        /// </summary>
+        public bool validUrl(string url)
+        {
+            try
+            {
+                Uri uri;
+
+                var isValid = (Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps));
+                return isValid;
+            }
+            catch (Exception e)
+            {
+                PanelConsumoPage.ImprimirLogs(Utility.FlattenException(e));
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Closing by hand reports a null result, exactly like the countdown reaching zero.
+        /// </summary>
+        async void CloseDialogEvent()
+        {
+            if (timerEspera != null)
+                timerEspera.Dispose();
+            PanelConsumoPage.ImprimirLogs("- Fin cuenta regresiva Calificación consumo (icono X o cancelar)");
+            PanelConsumoPage.ImprimirLogs("Fin cuadro de diálogo Calificación consumo");
+            setResultAction?.Invoke(null);
+            await Navigation.PopPopupAsync().ConfigureAwait(true);
+        }
+        async void EnviarCalificacion()
+        {
+            // The close buttons stay disabled during the send, so the popup cannot close while a
+            // request is pending. They are re-enabled only when the send fails.
+            btnCerrar.IsEnabled = false;
+            btnCancelar.IsEnabled = false;
+            // Opcion "1" marks a rating that needs a reason. Nothing is sent to the server here:
+            // the popup closes first and the option is handed to the caller, which handles the
+            // reason.
+            if (itemCalificacionSelected.Opcion.Equals("1"))   //Si escogió motivos de calificación
+            {
+                if (timerEspera != null)
+                    timerEspera.Dispose();
+                isBadCalif = false;
+                PanelConsumoPage.ImprimirLogs("- Fin escoge y envia calificación");
+                PanelConsumoPage.ImprimirLogs("- Fin cuenta regresiva Calificación consumo (Escogió calificación con motivo)");
+                PanelConsumoPage.ImprimirLogs("Fin cuadro de diálogo Calificación consumo");
+                await Navigation.PopPopupAsync().ConfigureAwait(true);
+                setResultAction?.Invoke(itemCalificacionSelected);
+            }
+            else
+            {
+                try
+                {
+                    if (itemCalificacionSelected != null)
+                    {
+                        // The option's ID goes to the server as "opcion", with "motivo" fixed to
+                        // "0" because no reason is collected on this path.
+                        bool registrado = await setCalificacion(itemCalificacionSelected.ID);
+                        if (registrado)
+                        {
+                            if (timerEspera != null)
+                                timerEspera.Dispose();
+                            PanelConsumoPage.ImprimirLogs("- Fin escoge y envia calificación");
+                            PanelConsumoPage.ImprimirLogs("- Fin cuenta regresiva Calificación consumo (Calificación escogida)");
+                            PanelConsumoPage.ImprimirLogs("Fin cuadro de diálogo Calificación consumo");
+                            // The popup is removed before the caller is notified, the same order
+                            // as the reason path.
+                            await Navigation.PopPopupAsync().ConfigureAwait(true);
+                            setResultAction?.Invoke(itemCalificacionSelected);
+                        }
+                        else
+                        {
+                            PanelConsumoPage.ImprimirLogs("- Fin escoge y envia calificación --E-- No se realizó el registro de calificación, intente nuevamente.");
+                            DependencyService.Get<IOpenAppService>().ToastMessage("No se realizó el registro de su calificación, intente nuevamente.");
+                            btnCerrar.IsEnabled = true;
+                            btnCancelar.IsEnabled = true;
+                            listViewCalificacionesText.IsEnabled = true;
+                            itemCalificacionSelected = null;
+                            // On failure all options are cleared and the list is re-enabled, so
+                            // the employee can pick again and retry.
+                            foreach (ItemCalificacion iten in ListCalification)
+                            {
+                                iten.Selected = false;
+                            }
+                            listViewCalificacionesText.ItemsSource = null;
+                            listViewCalificacionesText.ItemsSource = ListCalification;
+                        }
+                    }
+                    else
+                    {
+                        PanelConsumoPage.ImprimirLogs("- Fin escoge y envia calificación --E-- Escoja una opción de consumo.");
+                        DependencyService.Get<IOpenAppService>().ToastMessage("Escoja una opción de consumo.");
+                        btnCerrar.IsEnabled = true;
+                        btnCancelar.IsEnabled = true;
+                        listViewCalificacionesText.IsEnabled = true;
+                        foreach (ItemCalificacion iten in ListCalification)
+                        {
+                            iten.Selected = false;
+                        }
+                        listViewCalificacionesText.ItemsSource = null;
+                        listViewCalificacionesText.ItemsSource = ListCalification;
+                    }
+                }
+                catch(Exception ex)
+                {
+                    PanelConsumoPage.ImprimirLogs("- Fin escoge y envia calificación --E-- No se realizó el registro de su calificación." + Utility.FlattenException(ex));
+                    DependencyService.Get<IOpenAppService>().ToastMessage("No se realizó el registro de su calificación.");
+                    btnCerrar.IsEnabled = true;
+                    btnCancelar.IsEnabled = true;
+                    listViewCalificacionesText.IsEnabled = true;
+                    itemCalificacionSelected = null;
+                    foreach (ItemCalificacion iten in ListCalification)
+                    {
+                        iten.Selected = false;
+                    }
+                    listViewCalificacionesText.ItemsSource = null;
+                    listViewCalificacionesText.ItemsSource = ListCalification;
+                }
+            }
+        }
+        
+        /// <summary>
+        /// Same branching as the tap path, with a loading indicator shown while the request runs.
+        /// On failure the rate button and the close buttons are re-enabled so the employee can try
+        /// again.
+        /// </summary>
+        async void CalificarCommandEvent()
+        {
+            PanelConsumoPage.ImprimirLogs("- Inicio envía calificación");
+            loadingCalificar.IsVisible = true;
+            btnCalificarConsumo.IsEnabled = false;
+            btnCerrar.IsEnabled = false;
+            btnCancelar.IsEnabled = false;
+            lblcalificar.IsVisible = false;
+            Iconcalificar.IsVisible = false;
+            await loadingCalificar.FadeTo(1, 250);
+            // The reason path skips the server and hands the option straight to the caller after
+            // closing.
+            if (itemCalificacionSelected.Opcion.Equals("1"))   //Si escogió motivos de calificación
+            {
+                if (timerEspera != null)
+                    timerEspera.Dispose();
+                isBadCalif = false;
+                loadingCalificar.IsVisible = false;
+                lblcalificar.IsVisible = true;
+                Iconcalificar.IsVisible = true;
+                await loadingCalificar.FadeTo(0, 250);
+                PanelConsumoPage.ImprimirLogs("- Fin envía calificación");
+                PanelConsumoPage.ImprimirLogs("- Fin cuenta regresiva Calificación consumo (Escogió calificación con motivo)");
+                PanelConsumoPage.ImprimirLogs("Fin cuadro de diálogo Calificación consumo");
+                // The popup is removed before the result is reported to the caller.
+                await Navigation.PopPopupAsync().ConfigureAwait(true);
+                setResultAction?.Invoke(itemCalificacionSelected);
+            }
+            else
+            {
+                try
+                {
+                    if (itemCalificacionSelected != null)
+                    {
+                        bool registrado = await setCalificacion(itemCalificacionSelected.ID);
+                        if (registrado)
+                        {
+                            if (timerEspera != null)
+                                timerEspera.Dispose();
+                            loadingCalificar.IsVisible = false;
+                            lblcalificar.IsVisible = true;
+                            Iconcalificar.IsVisible = true;
+                            await loadingCalificar.FadeTo(0, 250);
+                            PanelConsumoPage.ImprimirLogs("- Fin envía calificación");
+                            PanelConsumoPage.ImprimirLogs("- Fin cuenta regresiva Calificación consumo (Calificación escogida)");
+                            PanelConsumoPage.ImprimirLogs("Fin cuadro de diálogo Calificación consumo");
+                            await Navigation.PopPopupAsync().ConfigureAwait(true);
+                            setResultAction?.Invoke(itemCalificacionSelected);
+                        }
+                        else
+                        {
+                            // The loading indicator is hidden and the buttons restored, so the
+                            // same selection can be resent.
+                            loadingCalificar.IsVisible = false;
+                            btnCalificarConsumo.IsEnabled = true;
+                            btnCerrar.IsEnabled = true;
+                            btnCancelar.IsEnabled = true;
+                            lblcalificar.IsVisible = true;
+                            Iconcalificar.IsVisible = true;
+                            await loadingCalificar.FadeTo(0, 250);
+                            PanelConsumoPage.ImprimirLogs("- Fin envía calificación --E-- No se realizó el registro de calificación, intente nuevamente.");
+                            DependencyService.Get<IOpenAppService>().ToastMessage("No se realizó el registro de su calificación, intente nuevamente.");
+                        }
+                    }
+                    else
+                    {
+                        loadingCalificar.IsVisible = false;
+                        btnCalificarConsumo.IsEnabled = true;
+                        btnCerrar.IsEnabled = true;
+                        btnCancelar.IsEnabled = true;
+                        lblcalificar.IsVisible = true;
+                        Iconcalificar.IsVisible = true;
+                        await loadingCalificar.FadeTo(0, 250);
+                        PanelConsumoPage.ImprimirLogs("- Fin envía calificación --E-- Escoja una opción de consumo.");
+                        DependencyService.Get<IOpenAppService>().ToastMessage("Escoja una opción de consumo.");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    loadingCalificar.IsVisible = false;
+                    btnCalificarConsumo.IsEnabled = true;
+                    btnCerrar.IsEnabled = true;
+                    btnCancelar.IsEnabled = true;
+                    lblcalificar.IsVisible = true;
+                    Iconcalificar.IsVisible = true;
+                    await loadingCalificar.FadeTo(0, 250);
+                    PanelConsumoPage.ImprimirLogs("- Fin envía calificación --E-- No se realizó el registro de su calificación." + Utility.FlattenException(ex));
+                    DependencyService.Get<IOpenAppService>().ToastMessage("No se realizó el registro de su calificación.");
+                }
+            }
         }
     }
 }

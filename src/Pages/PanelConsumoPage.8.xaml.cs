@@ -1,6 +1,0 @@
-using Xamarin.Forms.Xaml;
-
-namespace SistemaComedor.Pages {
-	public partial class PanelConsumoPage : Xamarin.Forms.ContentPage {
-	}
-}
