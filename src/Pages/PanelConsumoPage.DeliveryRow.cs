@@ -10,7 +10,7 @@ using FFImageLoading.Transformations;
           namespace  SistemaComedor.Pages {
     
     public partial class PanelConsumoPage : global::Xamarin.Forms.ContentPage {
-        private sealed partial class bt {
+        private sealed partial class ConsumoCateringCellBuilder {
             /// <summary>
             /// Builds one list row as a ViewCell holding a rounded card. The template calls this
             /// once per row, so every row gets its own controls and its own name scope.
@@ -290,7 +290,7 @@ using FFImageLoading.Transformations;
                 namespaceResolver.Add("x1", "http://xamarin.com/schemas/2014/forms/design");
                 // Types are resolved against the assembly that holds this page, so local and
                 // custom prefixes only find classes compiled into that same assembly.
-                serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(namespaceResolver, typeof(global::SistemaComedor.Pages.PanelConsumoPage.bt).GetTypeInfo().Assembly));
+                serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(namespaceResolver, typeof(global::SistemaComedor.Pages.PanelConsumoPage.ConsumoCateringCellBuilder).GetTypeInfo().Assembly));
                 // The line and position only feed error messages and diagnostics. They have no
                 // effect on which value is provided.
                 serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider(new global::Xamarin.Forms.Xaml.XmlLineInfo(line, position)));

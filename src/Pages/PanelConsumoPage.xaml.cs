@@ -64,7 +64,7 @@ namespace SistemaComedor.Pages
         int reintentos = 0;
         int iniciado = 0;
 
-        private sealed partial class bt
+        private sealed partial class ConsumoCateringCellBuilder
         {
             internal PanelConsumoPage root;
             internal object[] parentValues;
@@ -75,7 +75,7 @@ namespace SistemaComedor.Pages
         /// </summary>
         object CreateConsumoCateringCell()
         {
-            return new bt { root = this, parentValues = new object[] { listConsumoCatering, ListaConsumo, contentPageView, this } }.LoadDataTemplate();
+            return new ConsumoCateringCellBuilder { root = this, parentValues = new object[] { listConsumoCatering, ListaConsumo, contentPageView, this } }.LoadDataTemplate();
         }
 
         public PanelConsumoPage()
