@@ -197,9 +197,8 @@ using FFImageLoading.Transformations;
                 __Label3.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.CenterAndExpand);
                 __Label3.SetValue(global::Xamarin.Forms.Label.VerticalTextAlignmentProperty, new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
                 __Label3.SetValue(global::Xamarin.Forms.Label.HorizontalTextAlignmentProperty, new Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
-                // This path is "OpcionConcepto", in a different casing from the other paths.
-                // Bindings match property names exactly, so a wrong case only leaves the label
-                // empty.
+                // OpcionConcepto is a read-only property of the row item that joins the chosen
+                // menu and the concept, e.g. "Menu A - Almuerzo".
                 __bindingExtension3.Path = "OpcionConcepto";
                 __Label3.SetBinding(global::Xamarin.Forms.Label.TextProperty, ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)__bindingExtension3).ProvideValue(null));
                 __staticresource_extension6.Key = "LabelsListas";

@@ -78,7 +78,7 @@ namespace SistemaComedor.Pages
             // The "." path binds the row's whole data object. The click handler can then read the
             // item from the button's CommandParameter, because Clicked itself carries no item.
             btnCalificar.SetBinding(Button.CommandParameterProperty, ".");
-            // Visibility and the row background in line 118 both come from menu_seleccionado
+            // Visibility and the row background set below both come from menu_seleccionado
             // through separate converters. The button and the color therefore change together
             // whenever that value changes.
             btnCalificar.SetBinding(VisualElement.IsVisibleProperty, new Binding("menu_seleccionado", converter: (IValueConverter)GetStaticResource("showToButtonCalificacionConverter")));

@@ -459,7 +459,7 @@ namespace SistemaComedor.Pages
                             };
                             clientMarca = new HttpClient(aux);
                             // After 10 seconds the request is cancelled and surfaces as
-                            // TaskCanceledException, which the outer catch logs before re-arming
+                            // TaskCanceledException, which the catch below logs before re-arming
                             // the timer.
                             clientMarca.Timeout = TimeSpan.FromSeconds(10);
                             #endregion
