@@ -33,8 +33,7 @@ namespace SistemaComedor.Pages
             // answer is read from the completion source below.
             await navigation.PushPopupAsync(popupPage);
 
-            var result = await completionSource.Task;
-            return result;
+            return await completionSource.Task;
         }
 
         private async Task<string> showConfigDialog(INavigation navigation)
@@ -49,8 +48,7 @@ namespace SistemaComedor.Pages
 
             await navigation.PushPopupAsync(popupPage);
 
-            var result = await completionSource.Task;
-            return result;
+            return await completionSource.Task;
         }
 
         private async void BtnSalir_Clicked(object sender, System.EventArgs e)
@@ -205,8 +203,7 @@ namespace SistemaComedor.Pages
 
             await navigation.PushPopupAsync(popupPage);
 
-            var result = await completionSource.Task;
-            return result;
+            return await completionSource.Task;
         }
 
         /// <summary>
@@ -339,8 +336,7 @@ namespace SistemaComedor.Pages
 
                         if (data.IsSuccessStatusCode)
                         {
-                            var result = await data.Content.ReadAsStringAsync();
-                            string datos = result;
+                            string datos = await data.Content.ReadAsStringAsync();
                             // A success status is not enough. The body "-1" is the service's
                             // failure answer and makes the method return false.
                             if (!datos.Equals("-1"))
@@ -418,8 +414,7 @@ namespace SistemaComedor.Pages
 
             await navigation.PushPopupAsync(popupPage);
 
-            var result = await completionSource.Task;
-            return result;
+            return await completionSource.Task;
         }
         
         /// <summary>
@@ -544,8 +539,7 @@ namespace SistemaComedor.Pages
 
             await navigation.PushPopupAsync(popupPage);
 
-            var result = await completionSource.Task;
-            return result;
+            return await completionSource.Task;
         }
         /// <summary>
         /// Loads rating options locally or from GetCalificaciones, then returns the object the
@@ -582,8 +576,7 @@ namespace SistemaComedor.Pages
 
             await navigation.PushPopupAsync(popupPage);
 
-            var result = await completionSource.Task;
-            return result;
+            return await completionSource.Task;
         }
 
         private void SetIdDispositivo(string id)
@@ -666,7 +659,7 @@ namespace SistemaComedor.Pages
 
             await navigation.PushPopupAsync(popupPage);
 
-            var result = await completionSource.Task;
+            await completionSource.Task;
         }
         private void SetEmpresa(string empresaIn)
         {
