@@ -41,9 +41,9 @@ namespace SistemaComedor.Pages
             var completionSource = new TaskCompletionSource<string>();
             // This is the same popup-and-wait pattern as the password dialog, but the callback
             // carries a string instead of a confirmation.
-            var popupPage = new SistemaComedor.Pages.Dialogs.DialogModesPage(didConfirm =>
+            var popupPage = new SistemaComedor.Pages.Dialogs.DialogModesPage(modo =>
             {
-                completionSource.TrySetResult(didConfirm);
+                completionSource.TrySetResult(modo);
             });
 
             await navigation.PushPopupAsync(popupPage);
@@ -569,9 +569,9 @@ namespace SistemaComedor.Pages
 				ImprimirLogs($"- Sin usar recursos locales calificación consulta ws");
 				calificaciones = await GetCalificaciones();
 			}
-            var popupPage = new CalificacionPage(itemSelec, calificaciones, id_dispositivo, didConfirm =>
+            var popupPage = new CalificacionPage(itemSelec, calificaciones, id_dispositivo, calificacion =>
             {
-                completionSource.TrySetResult(didConfirm);
+                completionSource.TrySetResult(calificacion);
             });
 
             await navigation.PushPopupAsync(popupPage);
