@@ -151,12 +151,12 @@ namespace SistemaComedor.Pages
         /// A second Get call is made for the save, so both must resolve to a registered
         /// implementation.
         /// </summary>
-        public static void ImprimirLogs(String ex)
+        public static void ImprimirLogs(String mensaje)
         {
             if (DependencyService.Get<IOpenAppService>().IsLogActive())
-                DependencyService.Get<IOpenAppService>().SaveLog(ex.ToString());
+                DependencyService.Get<IOpenAppService>().SaveLog(mensaje.ToString());
             else
-                Console.WriteLine("SistemaComedor {0}", ex);
+                Console.WriteLine("SistemaComedor {0}", mensaje);
         }
     }
 }
