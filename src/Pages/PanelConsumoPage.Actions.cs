@@ -222,7 +222,7 @@ namespace SistemaComedor.Pages
                 if (itemSelec != null)
                 {
                     // Current empleado
-                    Console.WriteLine($"Current: {itemSelec.ToString()}");
+                    Console.WriteLine($"Current: {itemSelec}");
                     Console.WriteLine($"Current Cédula: {itemSelec.identificacion}");
                     if (!itemSelec.identificacion.Equals(""))
                     {
@@ -291,7 +291,7 @@ namespace SistemaComedor.Pages
 						// The endpoint is urlServer followed by URLAPI and
 						// "ActualizaEstadoConsumo". string.Format with an empty argument leaves a
 						// string without placeholders unchanged.
-						var uri = new Uri(string.Format(String.Concat(urlServer, SistemaComedor.Pages.PanelConsumoPage.URLAPI, "ActualizaEstadoConsumo"), string.Empty));
+						var uri = new Uri(string.Format(String.Concat(urlServer, URLAPI, "ActualizaEstadoConsumo"), string.Empty));
                         // Builds the local time as year-month-day hour:minute:second in 24-hour
                         // form, each part after the year padded to two digits. For example, month
                         // 3 and minute 7 become "03" and "07".

@@ -206,9 +206,9 @@ namespace SistemaComedor.Pages
                 HorizontalOptions = LayoutOptions.Fill
             };
             contentPageView.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            contentPageView.RowDefinitions.Add(new RowDefinition { Height = (GridLength)rowReloj });
+            contentPageView.RowDefinitions.Add(new RowDefinition { Height = rowReloj });
             contentPageView.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
-            contentPageView.RowDefinitions.Add(new RowDefinition { Height = (GridLength)rowConnect });
+            contentPageView.RowDefinitions.Add(new RowDefinition { Height = rowConnect });
 
             // Clock and device mode
             var headerLayout = new StackLayout
