@@ -264,7 +264,7 @@ namespace SistemaComedor.Pages
                                 // Each re-arm disposes the old timer before creating a new one, so
                                 // only one pending poll exists at a time.
                                 timerLista.Dispose();
-                                timerLista = new Timer(async _ => {
+                                timerLista = new Timer(_ => {
                                     GetListaSucesiva();
                                 }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
                             }
@@ -277,7 +277,7 @@ namespace SistemaComedor.Pages
                             SetImgEstadoDb(false);
                             SetErrorDb(true);
                             timerLista.Dispose();
-                            timerLista = new Timer(async _ => {
+                            timerLista = new Timer(_ => {
                                 GetListaSucesiva();
                             }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
                         }
@@ -303,7 +303,7 @@ namespace SistemaComedor.Pages
                     {
                         ImprimirLogs("TaskCanceledException 1 ListadoMarcacion: " + Utility.FlattenException(e));
                         timerLista.Dispose();
-                        timerLista = new Timer(async _ => {
+                        timerLista = new Timer(_ => {
                             GetListaSucesiva();
                         }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
                     }
@@ -313,7 +313,7 @@ namespace SistemaComedor.Pages
                         SetImgEstadoDb(false);
                         SetErrorDb(true);
                         timerLista.Dispose();
-                        timerLista = new Timer(async _ => {
+                        timerLista = new Timer(_ => {
                             GetListaSucesiva();
                         }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
                     }
@@ -325,7 +325,7 @@ namespace SistemaComedor.Pages
                         if (clientLista != null)
                             clientLista.Dispose();
                         timerLista.Dispose();
-                        timerLista = new Timer(async _ => {
+                        timerLista = new Timer(_ => {
                             GetListaSucesiva();
                         }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
                     }
