@@ -118,12 +118,12 @@ namespace SistemaComedor.Pages
                                                         contentPageView.Background = getColorBackground(valuetext[0]);
                                                         if (valuetext[1].Contains("/"))
                                                         {
-                                                            string[] exceptKey_ = valuetext[1].Split("/");
+                                                            string[] lineasTexto = valuetext[1].Split("/");
                                                             // The "\n" left after splitting on "\r" is removed
                                                             // here. Only the part before the first "/" goes to
                                                             // lbltexto1 and only the next part to lbltexto2.
-                                                            lbltexto1.Text = exceptKey_[0].Replace("\n", "").Trim();
-                                                            lbltexto2.Text = exceptKey_[1].Trim();
+                                                            lbltexto1.Text = lineasTexto[0].Replace("\n", "").Trim();
+                                                            lbltexto2.Text = lineasTexto[1].Trim();
                                                         }
                                                         else
                                                         {
