@@ -277,9 +277,8 @@ using FFImageLoading.Transformations;
                 serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget), valueTargetProvider);
                 serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), valueTargetProvider);
                 var namespaceResolver = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
-                // The prefixes repeat the page markup's namespace declarations. A type name inside
-                // a resolved value uses these prefixes, so a prefix renamed in the markup has to
-                // be renamed here as well.
+                // The prefixes are the namespace declarations of the markup this row was built
+                // from. A type name inside a resolved value uses these prefixes.
                 namespaceResolver.Add("", "http://xamarin.com/schemas/2014/forms");
                 namespaceResolver.Add("x", "http://schemas.microsoft.com/winfx/2009/xaml");
                 namespaceResolver.Add("local", "clr-namespace:SistemaComedor");
