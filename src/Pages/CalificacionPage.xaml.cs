@@ -73,13 +73,13 @@ namespace SistemaComedor.Pages
             int timeOut = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeoutOptions());//TIMEOUT
             this.timeCalif.Text = "Tiempo de espera: " + timeOut.ToString() + " seg.";
             SecondsElapsed = timeOut;
-            // One-shot timer: the due time is 1000 ms and the period is -1 (no repeat). Each tick
+            // One-shot timer: the due time is 1000 ms and Timeout.Infinite means no repeat. Each tick
             // creates the next timer, so the countdown advances once per second. The callback runs
             // on a thread-pool thread, not the UI thread.
             timerEspera = new System.Threading.Timer((_) =>
             {
                 TiempoEspera();
-            }, null, 1000, -1);
+            }, null, 1000, System.Threading.Timeout.Infinite);
             this.BindingContext = this;
         }
 
@@ -103,7 +103,7 @@ namespace SistemaComedor.Pages
                 timerEspera = new System.Threading.Timer((_) =>
                 {
                     TiempoEspera();
-                }, null, 1000, -1);
+                }, null, 1000, System.Threading.Timeout.Infinite);
             }
             else
             {

@@ -68,12 +68,12 @@ namespace SistemaComedor.Pages
             int SegundosDependenciaCalificacion = int.Parse(time);
             timeCalif.Text = "Tiempo de espera: " + SegundosDependenciaCalificacion.ToString() + " seg.";
             SecondsElapsed = SegundosDependenciaCalificacion;
-            // A one-shot timer with period -1 fires once, one second later. Each tick makes the
+            // A one-shot timer fires once, one second later, and never repeats. Each tick makes the
             // next one, so ticks never overlap. The countdown stops once the field is disposed.
             timerEspera = new Timer(_ =>
             {
                 TiempoEspera();
-            }, null, 1000, -1);
+            }, null, 1000, Timeout.Infinite);
 
             BindingContext = this;
         }
@@ -98,7 +98,7 @@ namespace SistemaComedor.Pages
                 timerEspera = new Timer(_ =>
                 {
                     TiempoEspera();
-                }, null, 1000, -1);
+                }, null, 1000, Timeout.Infinite);
             }
             else
             {
