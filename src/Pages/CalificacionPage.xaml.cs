@@ -285,8 +285,7 @@ namespace SistemaComedor.Pages
             {
                 Uri uri;
 
-                var isValid = (Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps));
-                return isValid;
+                return Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
             }
             catch (Exception e)
             {

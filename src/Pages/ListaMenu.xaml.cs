@@ -231,9 +231,7 @@ namespace SistemaComedor.Pages
 
                         if (response.IsSuccessStatusCode)
                         {
-                            var dataJSON = await response.Content.ReadAsStringAsync();
-
-                            string data = dataJSON;
+                            string data = await response.Content.ReadAsStringAsync();
 
                             // A success status is not enough: a body of exactly "-1" is treated as
                             // a failed registration.

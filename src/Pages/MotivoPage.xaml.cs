@@ -220,8 +220,7 @@ namespace SistemaComedor.Pages
                         HttpResponseMessage dataInf = await clienteRegistroCalificacion.PostAsync(uri, request);
                         if (dataInf.IsSuccessStatusCode)
                         {
-                            string dataInfo = await dataInf.Content.ReadAsStringAsync();
-                            string result = dataInfo;
+                            string result = await dataInf.Content.ReadAsStringAsync();
                             // A success status whose body is "-1" still counts as a failure.
                             if (!result.Equals("-1"))
                             {
@@ -286,8 +285,7 @@ namespace SistemaComedor.Pages
                 Uri uri;
                 // Only absolute http or https addresses pass. Relative addresses and other schemes
                 // return false.
-                bool result = Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
-                return result;
+                return Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
             }
             catch (Exception ex)
             {
