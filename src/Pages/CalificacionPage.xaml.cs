@@ -147,15 +147,15 @@ namespace SistemaComedor.Pages
                 else
                     itemCalificacionSelected = Selected;
             }
-            foreach (ItemCalificacion iten in ListCalification)
+            foreach (ItemCalificacion item in ListCalification)
             {
-                if (iten != Selected)
+                if (item != Selected)
                 {
-                    iten.Selected = false;
+                    item.Selected = false;
                 }
                 else
                 {
-                    iten.Selected = true;
+                    item.Selected = true;
                 }
             }
             // Resetting ItemsSource forces the list to redraw, so the changed Selected flags
@@ -210,9 +210,9 @@ namespace SistemaComedor.Pages
                         var items = values.Select(kvp => kvp.Key + ": " + kvp.Value.ToString());
                         Console.WriteLine(string.Format("SistemaComedor {0}", "Parametros ->" + string.Join(",", items.ToArray())));
                         var formDataCalificacion = new MultipartFormDataContent();
-                        var urlRegistroProducto = new FormUrlEncodedContent(values);
-                        formDataCalificacion.Add(urlRegistroProducto);
-                        HttpResponseMessage response = await clienteRegistroCalificacion.PostAsync(uriRegistroOpcionCalificacion, urlRegistroProducto);
+                        var request = new FormUrlEncodedContent(values);
+                        formDataCalificacion.Add(request);
+                        HttpResponseMessage response = await clienteRegistroCalificacion.PostAsync(uriRegistroOpcionCalificacion, request);
                         if (response.IsSuccessStatusCode)
                         {
                             var respuesta = await response.Content.ReadAsStringAsync();
@@ -357,9 +357,9 @@ namespace SistemaComedor.Pages
                             itemCalificacionSelected = null;
                             // On failure all options are cleared and the list is re-enabled, so
                             // the employee can pick again and retry.
-                            foreach (ItemCalificacion iten in ListCalification)
+                            foreach (ItemCalificacion item in ListCalification)
                             {
-                                iten.Selected = false;
+                                item.Selected = false;
                             }
                             listViewCalificacionesText.ItemsSource = null;
                             listViewCalificacionesText.ItemsSource = ListCalification;
@@ -372,9 +372,9 @@ namespace SistemaComedor.Pages
                         btnCerrar.IsEnabled = true;
                         btnCancelar.IsEnabled = true;
                         listViewCalificacionesText.IsEnabled = true;
-                        foreach (ItemCalificacion iten in ListCalification)
+                        foreach (ItemCalificacion item in ListCalification)
                         {
-                            iten.Selected = false;
+                            item.Selected = false;
                         }
                         listViewCalificacionesText.ItemsSource = null;
                         listViewCalificacionesText.ItemsSource = ListCalification;
@@ -388,9 +388,9 @@ namespace SistemaComedor.Pages
                     btnCancelar.IsEnabled = true;
                     listViewCalificacionesText.IsEnabled = true;
                     itemCalificacionSelected = null;
-                    foreach (ItemCalificacion iten in ListCalification)
+                    foreach (ItemCalificacion item in ListCalification)
                     {
-                        iten.Selected = false;
+                        item.Selected = false;
                     }
                     listViewCalificacionesText.ItemsSource = null;
                     listViewCalificacionesText.ItemsSource = ListCalification;

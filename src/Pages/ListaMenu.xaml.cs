@@ -186,8 +186,8 @@ namespace SistemaComedor.Pages
                 TimeSpan start_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 
                 // Without Wi-Fi no request is made and the send counts as failed.
-                bool isOtaviableSend = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
-                if (isOtaviableSend == true)
+                bool isWifiEnabled = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
+                if (isWifiEnabled == true)
                 {
                     if (validUrl(PanelConsumoPage.urlServer))//validar url
                     {
@@ -224,10 +224,10 @@ namespace SistemaComedor.Pages
                         Console.WriteLine("SistemaComedor {0}", "Parametros ->" + string.Join(",", parameters_list.ToArray()));
 
                         MultipartFormDataContent content = new MultipartFormDataContent();
-                        HttpContent c = new FormUrlEncodedContent(parameters);
-                        content.Add(c);
+                        HttpContent request = new FormUrlEncodedContent(parameters);
+                        content.Add(request);
                         // The form-urlencoded content is what is posted as the request body.
-                        HttpResponseMessage response = await clienteRegistro.PostAsync(url, c);
+                        HttpResponseMessage response = await clienteRegistro.PostAsync(url, request);
 
                         if (response.IsSuccessStatusCode)
                         {
@@ -239,8 +239,8 @@ namespace SistemaComedor.Pages
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Respuesta RegistroOpcionMenu -> " + data);
 
-                                TimeSpan end_time0 = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
-                                TimeSpan elapsed = end_time0 - start_time;
+                                TimeSpan end_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
+                                TimeSpan elapsed = end_time - start_time;
 
                                 PanelConsumoPage.ImprimirLogs("-- Fin Registrando Opción ws demora: " + elapsed.ToString(@"hh\:mm\:ss\.fff"));
                             }

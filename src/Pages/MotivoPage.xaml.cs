@@ -217,33 +217,33 @@ namespace SistemaComedor.Pages
                         var request = new FormUrlEncodedContent(requestData);
 
                         content.Add(request);
-                        HttpResponseMessage dataInf = await clienteRegistroCalificacion.PostAsync(uri, request);
-                        if (dataInf.IsSuccessStatusCode)
+                        HttpResponseMessage response = await clienteRegistroCalificacion.PostAsync(uri, request);
+                        if (response.IsSuccessStatusCode)
                         {
-                            string result = await dataInf.Content.ReadAsStringAsync();
+                            string result = await response.Content.ReadAsStringAsync();
                             // A success status whose body is "-1" still counts as a failure.
                             if (!result.Equals("-1"))
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Respuesta RegistroOpcionCalificacion -> " + result);
                                 TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
-                                TimeSpan resultcros = finws - iniciows;
-                                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + resultcros.ToString("hh\\:mm\\:ss\\.fff"));
+                                TimeSpan elapsed = finws - iniciows;
+                                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + elapsed.ToString("hh\\:mm\\:ss\\.fff"));
                             }
                             else
                             {
-                                PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion -> " + dataInf.ReasonPhrase.ToString());
+                                PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion -> " + response.ReasonPhrase.ToString());
                                 TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
-                                TimeSpan resultcros = finws - iniciows;
-                                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + resultcros.ToString("hh\\:mm\\:ss\\.fff"));
+                                TimeSpan elapsed = finws - iniciows;
+                                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + elapsed.ToString("hh\\:mm\\:ss\\.fff"));
                                 isOk = false;
                             }
                         }
                         else
                         {
-                            PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion ->" + dataInf.RequestMessage.ToString());
+                            PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion ->" + response.RequestMessage.ToString());
                             TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
-                            TimeSpan resultcros = finws - iniciows;
-                            PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + resultcros.ToString("hh\\:mm\\:ss\\.fff"));
+                            TimeSpan elapsed = finws - iniciows;
+                            PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + elapsed.ToString("hh\\:mm\\:ss\\.fff"));
                             isOk = false;
                         }
                     }
