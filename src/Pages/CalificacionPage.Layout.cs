@@ -208,7 +208,7 @@ namespace SistemaComedor.Pages
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Fill,
                 Color = Color.White,
-                Scale = (double)loadingScale
+                Scale = loadingScale
             };
             var rateContent = new StackLayout
             {

@@ -71,7 +71,7 @@ namespace SistemaComedor.Pages
             PanelConsumoPage.ImprimirLogs("- Inicio cuenta regresiva lista opciones Menú");
 
             // The timeout setting must be an integer string; int.Parse throws on anything else.
-            int tiempoCierre = int.Parse(DependencyService.Get<Class.Interfaces.IOpenAppService>().GetTimeoutOptions());
+            int tiempoCierre = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeoutOptions());
             time.Text = "Tiempo de espera: " + tiempoCierre.ToString() + " seg.";
             SecondsElapsed = tiempoCierre;
             // A one-shot timer (period Timeout.Infinite) that TiempoEspera re-arms after each
@@ -287,7 +287,7 @@ namespace SistemaComedor.Pages
             }
             catch (Exception ex)
             {
-                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Opción ws --E-- " + Utility.FlattenException(ex)); ;
+                PanelConsumoPage.ImprimirLogs("-- Fin Registrando Opción ws --E-- " + Utility.FlattenException(ex));
 
                 isOk = false;
             }
@@ -314,7 +314,7 @@ namespace SistemaComedor.Pages
             }
             catch (Exception ex)
             {
-                PanelConsumoPage.ImprimirLogs(Utility.FlattenException(ex)); ;
+                PanelConsumoPage.ImprimirLogs(Utility.FlattenException(ex));
                 return false;
             }
         }

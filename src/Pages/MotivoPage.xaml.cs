@@ -275,7 +275,7 @@ namespace SistemaComedor.Pages
             finally
             {
                 if (clienteRegistroCalificacion != null)
-                    clienteRegistroCalificacion?.Dispose();
+                    clienteRegistroCalificacion.Dispose();
             }
         }
         public bool validUrl(string url)
