@@ -36,7 +36,7 @@ namespace SistemaComedor.Pages
         }
 
         /// <summary>
-        /// Send stays hidden and disabled until code elsewhere enables it.
+        /// Builds the popup in code; the send button starts hidden and disabled.
         /// </summary>
         private void InitializeComponent()
         {
