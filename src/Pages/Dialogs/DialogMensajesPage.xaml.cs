@@ -13,7 +13,6 @@ namespace SistemaComedor.Pages.Dialogs
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DialogMensajesPage : PopupPage
     {
-        private readonly Action<string> setResultAction;
         public DialogMensajesPage(string mensaje, Action<bool> setResultAction)
         {
             InitializeComponent();
