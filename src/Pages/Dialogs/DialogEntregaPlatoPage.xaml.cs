@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -58,7 +59,7 @@ namespace SistemaComedor.Pages.Dialogs
             timerEspera = new System.Threading.Timer((_) =>
             {
                 TiempoEspera();
-            }, null, 1000, -1);
+            }, null, 1000, Timeout.Infinite);
             //Eventos tapped
             clicCloseDialog.Tapped += async (sender, e) =>
             {
@@ -122,7 +123,7 @@ namespace SistemaComedor.Pages.Dialogs
                     {
                         // On failure the buttons and confirm label are restored so the user can
                         // retry or close.
-                        timerEspera = new System.Threading.Timer((_) => TiempoEspera(), null, 1000, -1);
+                        timerEspera = new System.Threading.Timer((_) => TiempoEspera(), null, 1000, Timeout.Infinite);
                         loadingConfirmar.IsVisible = false;
                         btnConfirmarConsumo.IsEnabled = true;
                         btnCerrar.IsEnabled = true;
@@ -136,7 +137,7 @@ namespace SistemaComedor.Pages.Dialogs
                 }
                 catch (Exception ex)
                 {
-                    timerEspera = new System.Threading.Timer((_) => TiempoEspera(), null, 1000, -1);
+                    timerEspera = new System.Threading.Timer((_) => TiempoEspera(), null, 1000, Timeout.Infinite);
                     loadingConfirmar.IsVisible = false;
                     btnConfirmarConsumo.IsEnabled = true;
                     btnCerrar.IsEnabled = true;
@@ -169,14 +170,14 @@ namespace SistemaComedor.Pages.Dialogs
                 {
                     time.Text = "Tiempo de espera: " + SecondsElapsed + " seg.";
                 });
-                // Each tick replaces the one-shot timer with a new one due in 1000 ms with period
-                // -1, so the countdown advances one second per tick and stops as soon as no new
+                // Each tick replaces the one-shot timer with a new one due in 1000 ms with no
+                // period, so the countdown advances one second per tick and stops as soon as no new
                 // timer is created.
                 timerEspera.Dispose();
                 timerEspera = new System.Threading.Timer((_) =>
                 {
                     TiempoEspera();
-                }, null, 1000, -1);
+                }, null, 1000, Timeout.Infinite);
             }
             else
             {
