@@ -250,8 +250,7 @@ namespace SistemaComedor.Pages.Dialogs
                         var response = await clienteAceptaConsumo.PostAsync(url, content);
                         if (response.IsSuccessStatusCode)
                         {
-                            string jsonString = await response.Content.ReadAsStringAsync();
-                            string dataString = jsonString;
+                            string dataString = await response.Content.ReadAsStringAsync();
                             // A 2xx response whose body is exactly "-1" counts as failure. Any
                             // other body, including an empty one, counts as success.
                             if (!dataString.Equals("-1"))
@@ -322,10 +321,8 @@ namespace SistemaComedor.Pages.Dialogs
             {
                 Uri uriResult;
 
-                bool result = Uri.TryCreate(url, UriKind.Absolute, out uriResult)
+                return Uri.TryCreate(url, UriKind.Absolute, out uriResult)
                     && (uriResult.Scheme == Uri.UriSchemeHttp || uriResult.Scheme == Uri.UriSchemeHttps);
-
-                return result;
             }
             catch (Exception ex)
             {
