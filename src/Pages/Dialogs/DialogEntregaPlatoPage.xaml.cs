@@ -51,9 +51,9 @@ namespace SistemaComedor.Pages.Dialogs
             PanelConsumoPage.ImprimirLogs("- Inicio cuenta regresiva Entrega opción Menú");
             // The timeout setting must be an integer string. int.Parse throws on anything else,
             // and the dialog would then fail to construct.
-            int resul = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeoutOptions());
-            time.Text = "Tiempo de espera: " + resul + " seg.";
-            SecondsElapsed = resul;
+            int tiempoCierre = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeoutOptions());
+            time.Text = "Tiempo de espera: " + tiempoCierre + " seg.";
+            SecondsElapsed = tiempoCierre;
             // The first tick runs after one second with no period, and TiempoEspera schedules each
             // following tick.
             timerEspera = new System.Threading.Timer((_) =>
