@@ -232,11 +232,11 @@ namespace SistemaComedor.Pages
             {
                 // The ids are joined with commas, which is why BtnSaveDispositivos_Clicked rejects
                 // ids that contain a comma.
-                string index = biometricos != null && biometricos.Count > 0 ? string.Join(",", biometricos) : "";
+                string ids = biometricos != null && biometricos.Count > 0 ? string.Join(",", biometricos) : "";
                 string url = txtServer.Text != null ? txtServer.Text.Trim() : "";
                 string empresa = txtEmpresa.Text != null ? txtEmpresa.Text.Trim() : "";
                 // All three fields are required. An empty reader list counts as a missing field.
-                if (index.Equals("") || url.Equals("") || empresa.Equals(""))
+                if (ids.Equals("") || url.Equals("") || empresa.Equals(""))
                 {
                     await DisplayAlert("Alert", "LLenar todos los campos", "OK");
                 }
@@ -251,7 +251,7 @@ namespace SistemaComedor.Pages
                     // is written.
                     if(!url.EndsWith('/'))
                         {
-                            if (DependencyService.Get<Class.Interfaces.IOpenAppService>().SaveNumDispo(index + "|True|" + url + "|" + empresa))
+                            if (DependencyService.Get<Class.Interfaces.IOpenAppService>().SaveNumDispo(ids + "|True|" + url + "|" + empresa))
                             {
                                 // The app is closed only when "Ok" is chosen. Dismissing the sheet
                                 // leaves the saved data in place until the next start.
@@ -282,7 +282,7 @@ namespace SistemaComedor.Pages
                     {
                         if (!url.EndsWith('/'))
                         {
-                            if (DependencyService.Get<Class.Interfaces.IOpenAppService>().SaveNumDispo(index + "|False|" + url + "|" + empresa))
+                            if (DependencyService.Get<Class.Interfaces.IOpenAppService>().SaveNumDispo(ids + "|False|" + url + "|" + empresa))
                             {
                                 switch (await DisplayActionSheet("Para guardar su configuración, la aplicación se reiniciará", null, "Ok"))
                                 {
