@@ -377,12 +377,10 @@ namespace SistemaComedor.Pages
             var completionSource = new TaskCompletionSource<string>();
             // TrySetResult keeps only the first result if the dialog calls back more than once.
             // Later calls are ignored instead of throwing.
-            var dialog = new DialogModesPage((didConfirm) => completionSource.TrySetResult(didConfirm), mode);
+            var dialog = new DialogModesPage((chosenMode) => completionSource.TrySetResult(chosenMode), mode);
             await navigation.PushPopupAsync(dialog, true);
 
-            var result = await completionSource.Task;
-
-            return result;
+            return await completionSource.Task;
         }
 
         private static void ImprimirLogs(string ex)
