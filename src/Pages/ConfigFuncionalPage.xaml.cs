@@ -32,15 +32,15 @@ namespace SistemaComedor.Pages
         /// Always writes to the Android debug log. When logging is active, it also saves the
         /// message through the service.
         /// </summary>
-        private static void ImprimirLogs(string ex)
+        private static void ImprimirLogs(string mensaje)
         {
-            Android.Util.Log.Debug("---Panel---SistemaComedor", ex.ToString());
+            Android.Util.Log.Debug("---Panel---SistemaComedor", mensaje);
             if (DependencyService.Get<IOpenAppService>().IsLogActive())
             {
-                DependencyService.Get<IOpenAppService>().SaveLog($"{ex}");
+                DependencyService.Get<IOpenAppService>().SaveLog(mensaje);
             } else
             {
-                Android.Util.Log.Debug("SistemaComedor", ex.ToString());
+                Android.Util.Log.Debug("SistemaComedor", mensaje);
             }
             
         }

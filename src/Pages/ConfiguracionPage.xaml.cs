@@ -383,18 +383,18 @@ namespace SistemaComedor.Pages
             return await completionSource.Task;
         }
 
-        private static void ImprimirLogs(string ex)
+        private static void ImprimirLogs(string mensaje)
         {
             // Every message goes to the console. It is also written to the persistent log only
             // while logging is active.
-            Console.WriteLine("---Panel---SistemaComedor " + ex);
+            Console.WriteLine("---Panel---SistemaComedor " + mensaje);
             if (DependencyService.Get<Class.Interfaces.IOpenAppService>().IsLogActive())
             {
-            DependencyService.Get<Class.Interfaces.IOpenAppService>().SaveLog(ex);
+            DependencyService.Get<Class.Interfaces.IOpenAppService>().SaveLog(mensaje);
             }
             else
             {
-                 Console.WriteLine("SistemaComedor " + ex);
+                 Console.WriteLine("SistemaComedor " + mensaje);
             }
         }
 
