@@ -16,7 +16,8 @@ namespace SistemaComedor.Pages
             InitializeComponent();
             displayLabel.Text = $"{DependencyService.Get<IOpenAppService>().GetTimeoutOptions()} seg.";
             // Assigning Value raises ValueChanged, which saves the value again. A stored value
-            // outside the slider's 1–60 range is clamped, and the clamped value is then saved.
+            // outside the slider's 5–60 range (1–60 for the interval) is clamped, and the clamped
+            // value is then saved.
             // int.Parse throws if the stored text is not an integer.
             sliderTime.Value = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeoutOptions());
             tiempoConsulta.Text = $"{DependencyService.Get<IOpenAppService>().GetTimeRequest()} seg.";

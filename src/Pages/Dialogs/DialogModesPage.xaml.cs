@@ -132,7 +132,7 @@ namespace SistemaComedor.Pages.Dialogs
 
         public void BtnAceptar_Clicked(object sender, EventArgs e)
         {
-            // Nothing is returned and the popup stays open until a row has been tapped.
+            // Nothing is returned and the popup stays open while no row is chosen.
             if (itemModes != null) {
                 // The pop is started without awaiting, so the callback runs while the popup may
                 // still be closing.
