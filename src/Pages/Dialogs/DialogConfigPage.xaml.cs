@@ -1,10 +1,14 @@
 using Rg.Plugins.Popup.Extensions;
+using Rg.Plugins.Popup.Pages;
+using SistemaComedor.Class.Interfaces;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SistemaComedor.Pages.Dialogs {
     
     
-    [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class DialogConfigPage : global::Rg.Plugins.Popup.Pages.PopupPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DialogConfigPage : PopupPage {
         
         private readonly System.Action<bool> setResultAction;
         
@@ -48,7 +52,7 @@ namespace SistemaComedor.Pages.Dialogs {
             else
             {
                 this.entryPass.Text = "";
-                global::Xamarin.Forms.DependencyService.Get< global::SistemaComedor.Class.Interfaces.IOpenAppService >().ToastMessage("Contraseña Incorrecta");
+                DependencyService.Get<IOpenAppService>().ToastMessage("Contraseña Incorrecta");
             }
         }
         
