@@ -26,7 +26,7 @@ namespace SistemaComedor.Pages
         HttpClient clienteRegistroCalificacion = null;
         HttpClient clientMotivos = null;
         string AndroidId = null;
-        private int _SecondsElapsed = 0;
+        private int _SecondsRemaining = 0;
         private bool isCalifNum = false;
         private bool isBadCalif = false;
         public ICommand CloseDialog => new Command(CloseDialogEvent);
@@ -34,10 +34,10 @@ namespace SistemaComedor.Pages
         public string concepto { get; set; }
         public string id_dispositivo;
         public ObservableCollection<ItemCalificacion> ListCalification = new ObservableCollection<ItemCalificacion>();
-        public int SecondsElapsed
+        public int SecondsRemaining
         {
-            get => _SecondsElapsed;
-            set { _SecondsElapsed = value; }
+            get => _SecondsRemaining;
+            set { _SecondsRemaining = value; }
         }
         System.Threading.Timer timerEspera;
 
@@ -72,7 +72,7 @@ namespace SistemaComedor.Pages
             // closes on the tick after it reaches 0, about 31 seconds after opening.
             int timeOut = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeoutOptions());//TIMEOUT
             this.timeCalif.Text = "Tiempo de espera: " + timeOut.ToString() + " seg.";
-            SecondsElapsed = timeOut;
+            SecondsRemaining = timeOut;
             // One-shot timer: the due time is 1000 ms and Timeout.Infinite means no repeat. Each tick
             // creates the next timer, so the countdown advances once per second. The callback runs
             // on a thread-pool thread, not the UI thread.
@@ -89,15 +89,15 @@ namespace SistemaComedor.Pages
         /// </summary>
         private async void TiempoEspera()
         {
-            if (SecondsElapsed > 0)
+            if (SecondsRemaining > 0)
             {
-                Console.WriteLine("Tiempo: " + SecondsElapsed);
-                SecondsElapsed--;
+                Console.WriteLine("Tiempo: " + SecondsRemaining);
+                SecondsRemaining--;
                 // Controls may only be changed on the main thread, and this method is entered from
                 // the timer thread, so the label update is marshalled.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    this.timeCalif.Text = "Tiempo de espera: " + SecondsElapsed.ToString() + " seg.";
+                    this.timeCalif.Text = "Tiempo de espera: " + SecondsRemaining.ToString() + " seg.";
                 });
                 timerEspera.Dispose();
                 timerEspera = new System.Threading.Timer((_) =>

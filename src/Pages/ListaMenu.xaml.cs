@@ -31,10 +31,10 @@ namespace SistemaComedor.Pages
         public ICommand EnviarCommand => new Command(EnviarCommandEvent);
        
         public string concepto { get; set; }
-        private int _SecondsElapsed;
-        public int SecondsElapsed {
-            get { return _SecondsElapsed; }
-            set { _SecondsElapsed = value; }
+        private int _SecondsRemaining;
+        public int SecondsRemaining {
+            get { return _SecondsRemaining; }
+            set { _SecondsRemaining = value; }
         }
 
         System.Collections.ObjectModel.ObservableCollection<ItemConsumo> optionsMenuView;
@@ -73,7 +73,7 @@ namespace SistemaComedor.Pages
             // The timeout setting must be an integer string; int.Parse throws on anything else.
             int tiempoCierre = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeoutOptions());
             time.Text = "Tiempo de espera: " + tiempoCierre.ToString() + " seg.";
-            SecondsElapsed = tiempoCierre;
+            SecondsRemaining = tiempoCierre;
             // A one-shot timer (period Timeout.Infinite) that TiempoEspera re-arms after each
             // tick, so ticks never overlap even if one runs late. A timeout of 10 gives about ten
             // one-second ticks and then the dialog closes.
@@ -84,15 +84,15 @@ namespace SistemaComedor.Pages
         Timer timerEspera;
         private async void TiempoEspera()
         {
-            if (SecondsElapsed > 0)
+            if (SecondsRemaining > 0)
             {
-                System.Console.WriteLine("Tiempo: " + SecondsElapsed.ToString());
+                System.Console.WriteLine("Tiempo: " + SecondsRemaining.ToString());
                 // The backing field is decremented directly. The callback runs on a timer thread,
                 // so only the label update below is sent to the main thread.
-                _SecondsElapsed--;
+                _SecondsRemaining--;
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    time.Text = "Tiempo de espera: " + SecondsElapsed.ToString() + " seg.";
+                    time.Text = "Tiempo de espera: " + SecondsRemaining.ToString() + " seg.";
                 });
                 // Each tick replaces the spent timer with a new one-shot timer for the next
                 // second, keeping the one-tick-at-a-time rhythm.

@@ -30,11 +30,11 @@ namespace SistemaComedor.Pages
         private MotivoConsumoClass itemMotivoSelected;
         private ObservableCollection<MotivoConsumoClass> motivosPage = new ObservableCollection<MotivoConsumoClass>();
         private HttpClient clienteRegistroCalificacion;
-        private int _SecondsElapsed;
-        public int SecondsElapsed
+        private int _SecondsRemaining;
+        public int SecondsRemaining
         {
-            get { return _SecondsElapsed; }
-            set { _SecondsElapsed = value; }
+            get { return _SecondsRemaining; }
+            set { _SecondsRemaining = value; }
         }
         private Timer timerEspera;
         public MotivoPage(ItemCalificacion itemCalificacionSelected, ObservableCollection<MotivoConsumoClass> motivos, ConsumoObjectClass actualEmp, Action<bool> setAction)
@@ -67,7 +67,7 @@ namespace SistemaComedor.Pages
             // A value of 0 or less closes the popup at the first tick, one second after opening.
             int SegundosDependenciaCalificacion = int.Parse(time);
             timeCalif.Text = "Tiempo de espera: " + SegundosDependenciaCalificacion.ToString() + " seg.";
-            SecondsElapsed = SegundosDependenciaCalificacion;
+            SecondsRemaining = SegundosDependenciaCalificacion;
             // A one-shot timer fires once, one second later, and never repeats. Each tick makes the
             // next one, so ticks never overlap. The countdown stops once the field is disposed.
             timerEspera = new Timer(_ =>
@@ -84,13 +84,13 @@ namespace SistemaComedor.Pages
         /// </summary>
         private async void TiempoEspera()
         {
-            if (SecondsElapsed > 0)
+            if (SecondsRemaining > 0)
             {
-                Console.WriteLine("Tiempo: " + SecondsElapsed.ToString());
-                SecondsElapsed -= 1;
+                Console.WriteLine("Tiempo: " + SecondsRemaining.ToString());
+                SecondsRemaining -= 1;
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    timeCalif.Text = "Tiempo de espera: " + SecondsElapsed.ToString() + " seg.";
+                    timeCalif.Text = "Tiempo de espera: " + SecondsRemaining.ToString() + " seg.";
                 });
                 // The finished one-shot timer is disposed before the next second is armed, so only
                 // one timer is alive at a time.

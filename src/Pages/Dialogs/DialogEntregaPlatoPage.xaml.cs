@@ -20,12 +20,12 @@ namespace SistemaComedor.Pages.Dialogs
         private HttpClient clienteAceptaConsumo;
         private string AndroidId = null;
         public ConsumoObjectClass actualEmpleado;
-        private int _SecondsElapsed;
+        private int _SecondsRemaining;
         System.Threading.Timer timerEspera;
-        public int SecondsElapsed
+        public int SecondsRemaining
         {
-            get { return _SecondsElapsed; }
-            set { _SecondsElapsed = value; }
+            get { return _SecondsRemaining; }
+            set { _SecondsRemaining = value; }
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace SistemaComedor.Pages.Dialogs
             // and the dialog would then fail to construct.
             int tiempoCierre = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeoutOptions());
             time.Text = "Tiempo de espera: " + tiempoCierre + " seg.";
-            SecondsElapsed = tiempoCierre;
+            SecondsRemaining = tiempoCierre;
             // The first tick runs after one second with no period, and TiempoEspera schedules each
             // following tick.
             timerEspera = new System.Threading.Timer((_) =>
@@ -160,15 +160,15 @@ namespace SistemaComedor.Pages.Dialogs
         {
             // With a timeout of 0, or a negative value, from GetTimeoutOptions, the first tick
             // after one second goes straight to the closing branch.
-            if (SecondsElapsed > 0)
+            if (SecondsRemaining > 0)
             {
-                Console.WriteLine("Tiempo: " + SecondsElapsed);
+                Console.WriteLine("Tiempo: " + SecondsRemaining);
                 // The backing field is decremented directly. The label update is marshalled to the
                 // main thread because this callback runs on a thread-pool thread.
-                _SecondsElapsed--;
+                _SecondsRemaining--;
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    time.Text = "Tiempo de espera: " + SecondsElapsed + " seg.";
+                    time.Text = "Tiempo de espera: " + SecondsRemaining + " seg.";
                 });
                 // Each tick replaces the one-shot timer with a new one due in 1000 ms with no
                 // period, so the countdown advances one second per tick and stops as soon as no new
