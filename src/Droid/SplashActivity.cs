@@ -8,7 +8,7 @@ using Xamarin.Essentials;
 namespace SistemaComedor.Droid
 {
     /// <summary>
-    /// Opened by another entry point rather than as launcher; it always hands off to MainActivity
+    /// The launcher (its intent filter is in the manifest); it always hands off to MainActivity
     /// and finishes so it leaves no back-stack entry.
     /// </summary>
     [Activity(Name = "SistemaComedor.Droid.SplashActivity", Label = "d2Consumo", Icon = "@drawable/isotipo", Theme = "@style/MainTheme", MainLauncher = false)]
