@@ -1371,11 +1371,11 @@ namespace SistemaComedor.Droid
             {
                 DateTime fechaInicial = System.DateTime.Parse(preferences.GetString("timetoliveRsc" + rsc, ""));
                 DateTime fechaFinal = System.DateTime.Now;
-                // The difference is measured in hours, whatever the variable name says. A stamp at
-                // 08:00 yesterday read at 07:30 today gives 23.5, which clears the cache.
-                double diferenciaEnMinutos = (fechaFinal - fechaInicial).TotalHours;
+                // The difference is measured in hours. A stamp at 08:00 yesterday read at 07:30
+                // today gives 23.5, which clears the cache.
+                double diferenciaEnHoras = (fechaFinal - fechaInicial).TotalHours;
 
-                if (diferenciaEnMinutos >= 23)
+                if (diferenciaEnHoras >= 23)
                 {
                     var editor = preferences.Edit();
                     switch (rsc)
