@@ -642,8 +642,7 @@ namespace SistemaComedor.Droid
                 // file throws, and the error is logged.
                 using (var reader = new System.IO.StreamReader(System.IO.Path.Combine(pathConfig, FilePrinterConf), true))
                 {
-                    string readedFile = reader.ReadToEnd();
-                    configuracion = readedFile;
+                    configuracion = reader.ReadToEnd();
                     reader.Close();
                 }
 
@@ -678,8 +677,7 @@ namespace SistemaComedor.Droid
             {
                 string configuracion = ""; using (var reader = new System.IO.StreamReader(System.IO.Path.Combine(pathConfig, FilePrinterConf), true))
                 {
-                    string readedFile = reader.ReadToEnd();
-                    configuracion = readedFile;
+                    configuracion = reader.ReadToEnd();
                     reader.Close();
                 }
 
@@ -1257,8 +1255,7 @@ namespace SistemaComedor.Droid
                         string valor = "";
                         using (var reader = new System.IO.StreamReader(System.IO.Path.Combine(Dish, fileName), true))
                         {
-                            string readedFile = reader.ReadToEnd();
-                            valor = readedFile;
+                            valor = reader.ReadToEnd();
                             reader.Close();
                         }
                         mensaje = valor;
