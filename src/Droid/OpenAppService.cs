@@ -470,7 +470,7 @@ namespace SistemaComedor.Droid
                         buffer.Append(lectura);
                     }
                     archivo.Close();
-                    Text = (new Java.Lang.StringBuilder(buffer.ToString())).ToString();
+                    Text = buffer.ToString();
                 }
                 catch (System.Exception ex)
                 {
@@ -602,7 +602,7 @@ namespace SistemaComedor.Droid
                         buffer.Append(lectura);
                     }
                     archivo.Close();
-                    Text = (new Java.Lang.StringBuilder(buffer.ToString())).ToString();
+                    Text = buffer.ToString();
                 }
                 catch (System.Exception ex)
                 {
@@ -952,7 +952,7 @@ namespace SistemaComedor.Droid
                             buffer.Append(lectura);
                         }
                         archivo.Close();
-                        Text = (new Java.Lang.StringBuilder(buffer.ToString())).ToString();
+                        Text = buffer.ToString();
                     }
                     catch (System.Exception ex)
                     {
