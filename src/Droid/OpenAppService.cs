@@ -201,7 +201,7 @@ namespace SistemaComedor.Droid
                     // truncated. For example, 2,200,000 bytes gives 2148 KB, which is about 2.098
                     // MB, so the log is recreated.
                     double size = length / 1024;
-                    double sizeMb = size / (double)1024;
+                    double sizeMb = size / 1024;
                     // The log restarts from a fresh header once it passes 2 MB, which keeps the
                     // file size-capped.
                     if (sizeMb > 2)
