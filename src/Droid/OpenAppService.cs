@@ -1074,14 +1074,14 @@ namespace SistemaComedor.Droid
 
         public void SaveImage(string id, string data)
         {
-            FileOutputStream writter = null;
+            FileOutputStream writer = null;
             try
             {
                 File Pictures = new File(this.pathLog + "/Pictures");
                 if (!Pictures.Exists())
                 {
-                    bool btest = Pictures.Mkdirs();
-                    Android.Util.Log.Info("Algo", " " + btest.ToString());
+                    bool created = Pictures.Mkdirs();
+                    Android.Util.Log.Info("Algo", " " + created.ToString());
                 }
 
                 File Picture = new File(this.pathLog + "/Pictures" + File.Separator + id + ".jpg");
@@ -1094,10 +1094,10 @@ namespace SistemaComedor.Droid
                     // catch.
                     byte[] pictureBytes = Android.Util.Base64.Decode(data, Android.Util.Base64Flags.Default);
 
-                    var folder2 = new File(this.pathLog + "/Pictures");
-                    if (!folder2.Exists())
+                    var picturesFolder = new File(this.pathLog + "/Pictures");
+                    if (!picturesFolder.Exists())
                     {
-                        folder2.Mkdirs();
+                        picturesFolder.Mkdirs();
                     }
 
 
@@ -1123,8 +1123,8 @@ namespace SistemaComedor.Droid
                     }
 
                     pictureBitmap.Dispose();
-                    folder2.Dispose();
-                    writter?.Dispose();
+                    picturesFolder.Dispose();
+                    writer?.Dispose();
 
                 }
                 Picture.Dispose();
@@ -1137,9 +1137,9 @@ namespace SistemaComedor.Droid
             }
             finally
             {
-                if (writter != null)
+                if (writer != null)
                 {
-                    writter = null;
+                    writer = null;
                 }
             }
         }
@@ -1185,10 +1185,10 @@ namespace SistemaComedor.Droid
                 // concepto_id_dish.txt.
                 var Dish = pathLog + "/Dishes" + File.Separator + id;
                 string fileName = concepto + "_" + id + "_dish.txt";
-                var folder2 = new File(Dish);
-                if (!folder2.Exists())
+                var dishFolder = new File(Dish);
+                if (!dishFolder.Exists())
                 {
-                    folder2.Mkdirs();
+                    dishFolder.Mkdirs();
                 }
 
                 // The old file is deleted first because the writer below appends. Without the
