@@ -1432,27 +1432,25 @@ namespace SistemaComedor.Droid
             if (Datos.Equals(""))
             {
                 DateTime date = DateTime.Now;
-                var preferences1 = PreferenceManager.GetDefaultSharedPreferences(MainActivity.Instance);
-                var editor1 = preferences1.Edit();
-                editor1.PutString("timetoliveRsc" + rsc, date.ToString(@"yyyy-MM-dd HH\:mm\:ss\.fff"));
-                editor1.Apply();
+                var stampEditor = preferences.Edit();
+                stampEditor.PutString("timetoliveRsc" + rsc, date.ToString(@"yyyy-MM-dd HH\:mm\:ss\.fff"));
+                stampEditor.Apply();
             }
 
-            var preferences2 = PreferenceManager.GetDefaultSharedPreferences(MainActivity.Instance);
-            var editor2 = preferences2.Edit();
+            var editor = preferences.Edit();
             switch (rsc)
             {
                 case "menus":
-                    editor2.PutString("menusData", data);
+                    editor.PutString("menusData", data);
                     break;
                 case "calificacion":
-                    editor2.PutString("calificData", data);
+                    editor.PutString("calificData", data);
                     break;
                 case "motivo":
-                    editor2.PutString("motivoData", data);
+                    editor.PutString("motivoData", data);
                     break;
             }
-            editor2.Apply();
+            editor.Apply();
         }
 
         public string getUseLocalResources()
