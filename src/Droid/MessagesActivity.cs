@@ -43,7 +43,7 @@ namespace SistemaComedor.Droid
         /// <returns>bool</returns>
         public static bool isOnline(Context ctx)
         {
-            var cm = (ConnectivityManager) MainActivity.Instance.GetSystemService("connectivity");
+            var cm = (ConnectivityManager) MainActivity.Instance.GetSystemService(Context.ConnectivityService);
             var netInfo = cm?.ActiveNetworkInfo;
             return netInfo != null && netInfo.IsConnectedOrConnecting;
         }
