@@ -69,7 +69,7 @@ namespace SistemaComedor.Droid
                 if (myFile.Exists())
                 {
                     int sizeText = 0;
-                    using (var file = new System.IO.StreamReader(System.IO.Path.Combine(pathLog + "/Font.txt"), true))
+                    using (var file = new System.IO.StreamReader(path, true))
                     {
                         // The whole file must be a single integer that fits in Int16; whitespace
                         // is accepted, but other text or an out-of-range value throws and falls
