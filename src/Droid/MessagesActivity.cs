@@ -52,8 +52,7 @@ namespace SistemaComedor.Droid
         {
             // Returns 30 when SetFontSize has never stored a value.
             var prefs = PreferenceManager.GetDefaultSharedPreferences(MainActivity.Instance);
-            var fontsize = prefs.GetInt("fontsize", 30);
-            return fontsize;
+            return prefs.GetInt("fontsize", 30);
         }
 
         /// <summary>

@@ -754,9 +754,7 @@ namespace SistemaComedor.Droid
                 Intent batteryStatus = MainActivity.Instance.RegisterReceiver(null, ifilter);
                 // The receiver is null, so this only fetches the sticky battery broadcast without
                 // registering anything. It yields -1 when the level extra is absent.
-                int level = batteryStatus.GetIntExtra(BatteryManager.ExtraLevel, -1);
-
-                return level;
+                return batteryStatus.GetIntExtra(BatteryManager.ExtraLevel, -1);
             }
             catch (Exception e)
             {
@@ -776,8 +774,7 @@ namespace SistemaComedor.Droid
                 activityManager.GetMemoryInfo(memInfo);
                 // This divides by 1024 * 1024 to give whole megabytes. For example, 1,610,612,736
                 // bytes gives 1536.
-                long availableMegs = memInfo.AvailMem / 1048576L;
-                return availableMegs;
+                return memInfo.AvailMem / 1048576L;
             }
             catch (Exception e)
             {
@@ -931,7 +928,6 @@ namespace SistemaComedor.Droid
         public string GetStringSql()
         {
             string rutaArchivo = pathMarc + "/ModoPruebaC.txt";
-            string rutaFolder = pathMarc;
             string lectura = "";
             string Text = "";
 

@@ -58,8 +58,7 @@ namespace SistemaComedor.Droid
         public string isFirstTime()
         {
             var prefs = PreferenceManager.GetDefaultSharedPreferences(this);
-            string value = prefs.GetString("splashfirst","");
-            return value;
+            return prefs.GetString("splashfirst","");
         }
 
         public void SaveFirstTime(string data)
