@@ -23,7 +23,7 @@ namespace SistemaComedor.Droid
             SetContentView(Resource.Layout.activity_splash);
 
             // An absent "splashfirst" key yields the empty default, which marks the first launch.
-            bool primeravez = isFirstTime().Equals("");
+            bool primeravez = GetFirstTime().Equals("");
             
             if (primeravez)
             {
@@ -55,7 +55,7 @@ namespace SistemaComedor.Droid
             base.OnDestroy();
         }
 
-        public string isFirstTime()
+        public string GetFirstTime()
         {
             var prefs = PreferenceManager.GetDefaultSharedPreferences(this);
             return prefs.GetString("splashfirst","");
