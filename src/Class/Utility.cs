@@ -11,17 +11,17 @@ namespace SistemaComedor.Class
         /// </summary>
         public static string FlattenException(Exception exception)
         {
-            var Exceptiontop = exception;
+            var current = exception;
             var sb = new StringBuilder();
-            while (Exceptiontop != null)
+            while (current != null)
             {
-                sb.AppendLine("Exception type: " + Exceptiontop.GetType().FullName);
-                sb.AppendLine("Message       : " + Exceptiontop.Message);
+                sb.AppendLine("Exception type: " + current.GetType().FullName);
+                sb.AppendLine("Message       : " + current.Message);
                 sb.AppendLine("Stacktrace:");
                 // StackTrace is null for exceptions never thrown, which leaves an empty line here.
-                sb.AppendLine(Exceptiontop.StackTrace);
+                sb.AppendLine(current.StackTrace);
                 sb.AppendLine();
-                Exceptiontop = Exceptiontop.InnerException;
+                current = current.InnerException;
             }
             return sb.ToString();
         }
