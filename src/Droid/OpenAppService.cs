@@ -305,7 +305,7 @@ namespace SistemaComedor.Droid
                 var preferences = PreferenceManager.GetDefaultSharedPreferences(MainActivity.Instance);
                 configuracion = preferences.GetString("configApp", "");
 
-                //Leer y pasar valores a mostrar
+                //Separar los valores guardados
                 string[] values = configuracion.Split('|');
                 // This rebuilds the string from fields 0, 2 and 3, so fewer than four stored
                 // fields throws here. The error is logged and the stored value stays unchanged.
@@ -339,7 +339,7 @@ namespace SistemaComedor.Droid
                 var preferences = PreferenceManager.GetDefaultSharedPreferences(MainActivity.Instance);
                 configuracion = preferences.GetString("configApp", "");
 
-                //Leer y pasar valores a mostrar
+                //Separar los valores guardados
                 string[] values = configuracion.Split('|');
                 // Split always returns at least one element, so this test is always true. A value
                 // without a pipe throws on values[1], and the catch leaves LogActive with its
@@ -648,7 +648,7 @@ namespace SistemaComedor.Droid
 
                 System.IO.File.WriteAllText(System.IO.Path.Combine(pathConfig, FilePrinterConf), "");
 
-                //Leer y pasar valores a mostrar
+                //Separar los valores guardados
                 string[] values = configuracion.Split('|');
                 if (type == "usb")
                 {
