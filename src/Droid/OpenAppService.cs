@@ -164,17 +164,17 @@ namespace SistemaComedor.Droid
             string fichero = System.IO.Path.Combine(pathLog, FileNameLog);
             try
             {
-                File file = new File(pathBio);
-                if (!file.Exists())
+                File bioFolder = new File(pathBio);
+                if (!bioFolder.Exists())
                 {
-                    file.Mkdir();
+                    bioFolder.Mkdir();
                 }
 
 
-                File fileBio = new File(pathLog);
-                if (!fileBio.Exists())
+                File logFolder = new File(pathLog);
+                if (!logFolder.Exists())
                 {
-                    fileBio.Mkdir();
+                    logFolder.Mkdir();
                 }
 
                 File nuevo = new File(fichero);
