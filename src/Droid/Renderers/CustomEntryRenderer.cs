@@ -15,8 +15,7 @@ namespace SistemaComedor.Droid.Renderers
     {
         public CustomEntryRenderer(Context context) : base(context)
         {
-            // AutoPackage is off so the base renderer does not wrap the control in its own
-            // container.
+            // AutoPackage is off so the base renderer makes no packager for child elements.
             AutoPackage = false;
         }
 
