@@ -65,7 +65,7 @@ namespace SistemaComedor.Droid
 
             // From API 28 the launch intent is started directly before the process is killed.
             // Older versions schedule the relaunch through AlarmManager instead.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 28)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.P)
             {
                 var id = Android.OS.Process.MyPid();
                 var pm = MainActivity.Instance.PackageManager;
@@ -999,7 +999,7 @@ namespace SistemaComedor.Droid
         public bool AndroidVersionNewest()
         {
             // API 21 is the cutoff for the newer code paths.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 return true;
             }

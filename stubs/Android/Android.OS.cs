@@ -9,7 +9,7 @@ namespace Android.OS
 {
     public sealed class Bundle : Java.Lang.Object { }
 
-    public enum BuildVersionCodes { Tiramisu = 33 }
+    public enum BuildVersionCodes { Lollipop = 21, P = 28, Tiramisu = 33 }
 
     public static class Build
     {
