@@ -31,13 +31,6 @@ namespace Java.Lang
         public static char ToUpperCase(char ch) => char.ToUpperInvariant(ch);
     }
 
-    public sealed class StringBuilder : Object
-    {
-        readonly System.Text.StringBuilder sb;
-        public StringBuilder(string str) { sb = new System.Text.StringBuilder(str); }
-        public override string ToString() => sb.ToString();
-    }
-
     public sealed class StringBuffer : Object
     {
         readonly System.Text.StringBuilder sb = new System.Text.StringBuilder();
