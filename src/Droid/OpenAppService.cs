@@ -746,7 +746,7 @@ namespace SistemaComedor.Droid
 
         }
 
-        public int BateryStatus()
+        public int BatteryStatus()
         {
             try
             {

@@ -371,7 +371,7 @@ namespace SistemaComedor.Pages
                             data.Add("cpu", DependencyService.Get<IOpenAppService>().CpuStatus().ToString());
                             data.Add("memoria", DependencyService.Get<IOpenAppService>().MemoryStatus().ToString());
                             data.Add("disco", DependencyService.Get<IOpenAppService>().DiscStatus().ToString());
-                            data.Add("bateria", DependencyService.Get<IOpenAppService>().BateryStatus().ToString());
+                            data.Add("bateria", DependencyService.Get<IOpenAppService>().BatteryStatus().ToString());
                             // The value sent is the persisted count, so it includes the increment
                             // saved just before the last restart.
                             data.Add("reintentos", DependencyService.Get<IOpenAppService>().GetReintentos().ToString());

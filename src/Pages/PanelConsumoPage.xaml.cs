@@ -381,7 +381,7 @@ namespace SistemaComedor.Pages
 
 
             float cpu = DependencyService.Get<IOpenAppService>().CpuStatus();
-            int battery = DependencyService.Get<IOpenAppService>().BateryStatus();
+            int battery = DependencyService.Get<IOpenAppService>().BatteryStatus();
             float memory = DependencyService.Get<IOpenAppService>().MemoryStatus();
             float disco = DependencyService.Get<IOpenAppService>().DiscStatus();
             Console.WriteLine("-------------------------------- Constructor Inicializado");

@@ -46,7 +46,7 @@ namespace SistemaComedor.Class.Interfaces
         /// CPU, memory and disk figures are returned as float, battery as int.
         /// </summary>
         float CpuStatus();
-        int BateryStatus();
+        int BatteryStatus();
         void SaveReintentos(int num);
         int GetReintentos();
         float MemoryStatus();
