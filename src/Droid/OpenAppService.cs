@@ -1038,7 +1038,7 @@ namespace SistemaComedor.Droid
             return preferences.GetString("sqlconnection", "");
         }
 
-        public bool IsWifiEnabled()
+        public bool IsNetworkActive()
         {
             try
             {
@@ -1062,7 +1062,7 @@ namespace SistemaComedor.Droid
             }
             catch (System.Exception e)
             {
-                Android.Util.Log.Info("IsWifiEnabled", e.ToString());
+                Android.Util.Log.Info("IsNetworkActive", e.ToString());
                 return false;
             }
 

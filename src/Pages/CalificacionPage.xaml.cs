@@ -169,7 +169,7 @@ namespace SistemaComedor.Pages
         }
 
         /// <summary>
-        /// Posts the chosen option and returns true only when the server accepts it. No Wi-Fi, an
+        /// Posts the chosen option and returns true only when the server accepts it. No network, an
         /// invalid server URL, a non-success status, a "-1" body, a timeout or any exception all
         /// return false. Nothing is thrown to the caller.
         /// </summary>
@@ -181,8 +181,8 @@ namespace SistemaComedor.Pages
                 PanelConsumoPage.ImprimirLogs("-- Inicio Registrando Calificaciones ws");
                 // The start and end times exist only for the duration written to the log.
                 TimeSpan start = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
-                bool IsWifiEnabled = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
-                if (IsWifiEnabled)
+                bool isNetworkActive = DependencyService.Get<IOpenAppService>().IsNetworkActive();
+                if (isNetworkActive)
                 {
                     if (validUrl(PanelConsumoPage.urlServer))
                     {

@@ -185,9 +185,9 @@ namespace SistemaComedor.Pages
                 // The start time is captured only so the time each request took can be logged.
                 TimeSpan start_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
 
-                // Without Wi-Fi no request is made and the send counts as failed.
-                bool isWifiEnabled = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
-                if (isWifiEnabled == true)
+                // Without a network no request is made and the send counts as failed.
+                bool isNetworkActive = DependencyService.Get<IOpenAppService>().IsNetworkActive();
+                if (isNetworkActive == true)
                 {
                     if (validUrl(PanelConsumoPage.urlServer))//validar url
                     {

@@ -172,7 +172,7 @@ namespace SistemaComedor.Pages
             return true;
         }
         /// <summary>
-        /// Returns false when Wi-Fi is off, the server URL is invalid, the status is not a success,
+        /// Returns false when no network is active, the server URL is invalid, the status is not a success,
         /// the body is "-1", or an exception occurs. Returns true only on a success status with any
         /// other body.
         /// </summary>
@@ -185,8 +185,8 @@ namespace SistemaComedor.Pages
                 // The start time is kept only to log how long the call took.
                 TimeSpan iniciows = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
 
-                bool isWifiEnabled = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
-                if (isWifiEnabled)
+                bool isNetworkActive = DependencyService.Get<IOpenAppService>().IsNetworkActive();
+                if (isNetworkActive)
                 {
                     if (validUrl(PanelConsumoPage.urlServer))
                     {

@@ -284,7 +284,7 @@ namespace SistemaComedor.Pages
             {
 				ImprimirLogs($"-- Inicio actualizando estado consumo ws");
 				TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
-                if (DependencyService.Get<IOpenAppService>().IsWifiEnabled())
+                if (DependencyService.Get<IOpenAppService>().IsNetworkActive())
                 {
                     if (validUrl(urlServer))
                     {
@@ -390,7 +390,7 @@ namespace SistemaComedor.Pages
             }
             finally
             {
-                // Disposal runs on every path, including an early Wi-Fi or URL failure, as long as
+                // Disposal runs on every path, including an early network or URL failure, as long as
                 // a client was assigned.
                 if (clienteAceptaConsumo != null)
                 {

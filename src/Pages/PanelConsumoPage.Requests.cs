@@ -36,10 +36,10 @@ namespace SistemaComedor.Pages
                         // Counts runs since the app started. It drives the resource report at 995
                         // and the app restart at 1000 further down.
                         repeticion = repeticion + 1;
-                        // Wi-Fi state is checked before any request. Without Wi-Fi, the database
+                        // The network is checked before any request. Without one, the database
                         // status icon is set to offline and the loop is re-armed without calling
                         // the server.
-                        bool EsActivo = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
+                        bool EsActivo = DependencyService.Get<IOpenAppService>().IsNetworkActive();
                         if (EsActivo)
                         {
                             try
@@ -354,7 +354,7 @@ namespace SistemaComedor.Pages
                     try
                     {
                         ImprimirLogs("Envio de Recursos");
-                        bool EsActivo = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
+                        bool EsActivo = DependencyService.Get<IOpenAppService>().IsNetworkActive();
                         if (EsActivo && validUrl(urlServer))
                         {
                             Uri uri = new Uri(string.Format(urlServer + URLAPI + "EnviaRecursos", string.Empty));
@@ -431,7 +431,7 @@ namespace SistemaComedor.Pages
                         // Time of day is read only to log how long the request took. It is parsed
                         // from a formatted string and is not used for any decision.
                         TimeSpan inicio = TimeSpan.Parse(DateTime.Now.ToString("HH\\:mm\\:ss\\.fff"));
-                        bool EsActivo = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
+                        bool EsActivo = DependencyService.Get<IOpenAppService>().IsNetworkActive();
                         if (EsActivo && validUrl(urlServer))
                         {
                             Uri uri = new Uri(string.Format(urlServer + URLAPI + "OpcionMenuConsumo", string.Empty));
@@ -509,7 +509,7 @@ namespace SistemaComedor.Pages
                     try
                     {
                         ImprimirLogs("Obteniendo Calificaciones");
-                        bool EsActivo = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
+                        bool EsActivo = DependencyService.Get<IOpenAppService>().IsNetworkActive();
                         if (EsActivo && validUrl(urlServer))
                         {
                             Uri uri = new Uri(string.Format(urlServer + URLAPI + "OpcionCalificacionConsumo", string.Empty));
@@ -571,7 +571,7 @@ namespace SistemaComedor.Pages
             try
             {
                 ImprimirLogs("Obteniendo Motivos");
-                bool EsActivo = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
+                bool EsActivo = DependencyService.Get<IOpenAppService>().IsNetworkActive();
                 if (EsActivo && validUrl(urlServer))
                 {
                     Uri uri = new Uri(string.Format(urlServer + URLAPI + "MotivoCalificacionConsumo", string.Empty));

@@ -436,9 +436,9 @@ namespace SistemaComedor.Pages
                 Console.WriteLine("SistemaComedor {0}", "Consulta a VerificarMarcacionConsumoMenu");
                 try
                 {
-                    bool conectado = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
+                    bool conectado = DependencyService.Get<IOpenAppService>().IsNetworkActive();
 
-                    // With Wi-Fi off, the request is skipped and the timer is re-armed, so the
+                    // With no network, the request is skipped and the timer is re-armed, so the
                     // check runs again after the next interval.
                     if (conectado)
                     {

@@ -41,7 +41,7 @@ namespace SistemaComedor.Class.Interfaces
         String GetAndroidId();
         void SaveConnection(String data);
         String GetConnection();
-        bool IsWifiEnabled();
+        bool IsNetworkActive();
         /// <summary>
         /// CPU, memory and disk figures are returned as float, battery as int.
         /// </summary>

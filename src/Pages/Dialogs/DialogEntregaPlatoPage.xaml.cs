@@ -208,10 +208,10 @@ namespace SistemaComedor.Pages.Dialogs
                 // The time is formatted with HH, the 24-hour clock, so only a request that crosses
                 // midnight yields a negative elapsed time in the log.
                 TimeSpan _now = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
-                bool isWifiEnabled = DependencyService.Get<IOpenAppService>().IsWifiEnabled();
-                // With Wi-Fi off, no request is made and false is returned, so the dialog stays
+                bool isNetworkActive = DependencyService.Get<IOpenAppService>().IsNetworkActive();
+                // With no network, no request is made and false is returned, so the dialog stays
                 // open for a retry.
-                if (isWifiEnabled)
+                if (isNetworkActive)
                 {
                     var urlOk = validUrl(PanelConsumoPage.urlServer);
                     if (urlOk)
