@@ -91,10 +91,10 @@ namespace SistemaComedor.Pages
                         listAsistenciaEmpl.IsEnabled = false;
                         if (await showListMenuDialog(Navigation, itemSelec)){
                             // Each new timer fires once after TiempoConsulta seconds, because a
-                            // period of -1 means no repeat. For example, TiempoConsulta = 5 gives
+                            // period of Timeout.Infinite means no repeat. For example, TiempoConsulta = 5 gives
                             // a single call after 5000 ms.
-                            timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
-                            timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                            timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                            timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                             listAsistenciaEmpl.IsEnabled = true;
 						}
 						ImprimirLogs($"Fin presionó botón seleccionó menú");
@@ -122,8 +122,8 @@ namespace SistemaComedor.Pages
 				// before the exception was thrown; live ones are disposed first.
 				timerLista?.Dispose();
 				timerMarcaciones?.Dispose();
-				timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
-                timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+				timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                 listAsistenciaEmpl.IsEnabled = true;
             }
         }
@@ -239,8 +239,8 @@ namespace SistemaComedor.Pages
                         }
                         // Polling is restarted after both success and failure, so the list
                         // reflects the server state again.
-                        timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
-                        timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                        timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                        timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                         listConsumoCatering.IsEnabled = true;
 						ImprimirLogs($"Fin presionó botón entregar consumo");
 						TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
@@ -269,8 +269,8 @@ namespace SistemaComedor.Pages
 				((Button)sender).IsVisible = true;
 				timerLista?.Dispose();
 				timerMarcaciones?.Dispose();
-				timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
-                timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+				timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                 listConsumoCatering.IsEnabled = true;
             }
         }
@@ -446,8 +446,8 @@ namespace SistemaComedor.Pages
                             if (calificacionObject.Opcion.Equals("1"))
                             {
                                 if (await showMotivoDialog(Navigation, calificacionObject, itemSelec)){
-                                    timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
-                                    timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                                    timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                                    timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                                     listCalificacionConsum.IsEnabled = true;
                                 }
 								ImprimirLogs($"Fin presionó botón calificar consumo y motivo");
@@ -457,8 +457,8 @@ namespace SistemaComedor.Pages
                             }
                             else
                             {
-                                timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
-                                timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                                timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                                timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                                 listCalificacionConsum.IsEnabled = true;
 								ImprimirLogs($"Fin presionó botón calificar consumo");
 								TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
@@ -468,8 +468,8 @@ namespace SistemaComedor.Pages
 						}
                         else
                         {
-                            timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
-                            timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                            timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                            timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                             listCalificacionConsum.IsEnabled = true;
 							ImprimirLogs($"Fin presionó botón calificar consumo --E-- Calificación no válida");
 							TimeSpan fin = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
@@ -496,8 +496,8 @@ namespace SistemaComedor.Pages
 				ImprimirLogs($"Fin presionó botón calificar consumo --E-- Error calificando consumo: {Utility.FlattenException(ex)}");
 				timerLista?.Dispose();
 				timerMarcaciones?.Dispose();
-				timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
-                timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+				timerLista = new Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                timerMarcaciones = new Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                 listCalificacionConsum.IsEnabled = true;
             }
         }
@@ -601,7 +601,7 @@ namespace SistemaComedor.Pages
                     else
                     {
                         statusBD.Text = "No Conectado";
-                        dbIcon.Source = ImageSource.FromFile("icondesconectado.png"); ;
+                        dbIcon.Source = ImageSource.FromFile("icondesconectado.png");
                     }
                 }
                 catch (Exception e)

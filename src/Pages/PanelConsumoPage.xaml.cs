@@ -149,7 +149,7 @@ namespace SistemaComedor.Pages
             TiempoConsulta = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeRequest());
             useLocalSource = DependencyService.Get<IOpenAppService>().getUseLocalResources().Equals("true");
 
-            ImprimirLogs("Datos: " + TiempoConsulta.ToString() + " | " + useLocalSource.ToString());;
+            ImprimirLogs("Datos: " + TiempoConsulta.ToString() + " | " + useLocalSource.ToString());
             
             // isFromItems marks a return from the items page. Timers are rebuilt and the list for
             // the current mode is re-enabled, then the flag is cleared so this runs once per
@@ -158,11 +158,11 @@ namespace SistemaComedor.Pages
             {
                 ImprimirLogs("Activar Hilos");
 
-                // Both timers are one-shot: the period of -1 means each fires once after
+                // Both timers are one-shot: the period of Timeout.Infinite means each fires once after
                 // TiempoConsulta seconds, e.g. 5 becomes 5000 ms. Each poll re-arms its own timer,
                 // so returning from the items page starts the cycle again.
-                timerLista = new System.Threading.Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
-                timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                timerLista = new System.Threading.Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                 isFromItems = false;
                 // The modes are "0" for menu choice, "1" for meal hand-out and "2" for meal
                 // rating. Any other value enables no list.
@@ -295,8 +295,8 @@ namespace SistemaComedor.Pages
                 // Read here too: OnAppearing comes later, and a zero interval re-arms an offline
                 // poll at once, which reaches the 1000-poll restart within seconds.
                 TiempoConsulta = int.Parse(DependencyService.Get<IOpenAppService>().GetTimeRequest());
-                timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
-                timerLista = new System.Threading.Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, -1);
+                timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
+                timerLista = new System.Threading.Timer(_ => GetListaSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
 
                 switch (modeConfigDevice)
                 {
@@ -547,7 +547,7 @@ namespace SistemaComedor.Pages
                                     // An error while handling the response re-arms the timer here,
                                     // and the finally block re-arms it again.
                                     timerMarcaciones.Dispose();
-                                    timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                                    timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                                 }
                             }
 
@@ -562,13 +562,13 @@ namespace SistemaComedor.Pages
 
                             Console.WriteLine(e);
                             timerMarcaciones.Dispose();
-                            timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                            timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                         }
                     }
                     else
                     {
                         timerMarcaciones.Dispose();
-                        timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                        timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                     }
                 }
                 catch (TaskCanceledException e)
@@ -576,13 +576,13 @@ namespace SistemaComedor.Pages
 
                     ImprimirLogs("TaskCanceledException 1 VerificarMarcacionConsumo: " + Utility.FlattenException(e));
                     timerMarcaciones.Dispose();
-                    timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                    timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                 }
                 catch (Exception e)
                 {
                     ImprimirLogs("Exception 2 VerificarMarcacionConsumo: " + Utility.FlattenException(e));
                     timerMarcaciones.Dispose();
-                    timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                    timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                 }
                 finally
                 {
@@ -596,7 +596,7 @@ namespace SistemaComedor.Pages
                     // The finally block runs on every path that gets past the outer check, so each
                     // completed poll arms the next one. Polling continues after HTTP errors,
                     // timeouts and parse failures.
-                    timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, -1);
+                    timerMarcaciones = new System.Threading.Timer(_ => GetPeticionSucesiva(), null, 1000 * TiempoConsulta, Timeout.Infinite);
                     ImprimirLogs("finally VerificarMarcacionConsumo ");
                 }
 
