@@ -24,11 +24,8 @@ namespace SistemaComedor.Pages
         ItemCalificacion itemCalificacionSelected = null;
         public ConsumoObjectClass actualEmpleado;
         HttpClient clienteRegistroCalificacion = null;
-        HttpClient clientMotivos = null;
         string AndroidId = null;
         private int _SecondsRemaining = 0;
-        private bool isCalifNum = false;
-        private bool isBadCalif = false;
         public ICommand CloseDialog => new Command(CloseDialogEvent);
         public ICommand CalificarCommand => new Command(CalificarCommandEvent);
         public string concepto { get; set; }
@@ -319,7 +316,6 @@ namespace SistemaComedor.Pages
             {
                 if (timerEspera != null)
                     timerEspera.Dispose();
-                isBadCalif = false;
                 PanelConsumoPage.ImprimirLogs("- Fin escoge y envia calificación");
                 PanelConsumoPage.ImprimirLogs("- Fin cuenta regresiva Calificación consumo (Escogió calificación con motivo)");
                 PanelConsumoPage.ImprimirLogs("Fin cuadro de diálogo Calificación consumo");
@@ -419,7 +415,6 @@ namespace SistemaComedor.Pages
             {
                 if (timerEspera != null)
                     timerEspera.Dispose();
-                isBadCalif = false;
                 loadingCalificar.IsVisible = false;
                 lblcalificar.IsVisible = true;
                 Iconcalificar.IsVisible = true;

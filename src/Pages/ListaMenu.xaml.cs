@@ -23,7 +23,6 @@ namespace SistemaComedor.Pages
         ItemConsumo itemselectedPlato;
 
         public ConsumoObjectClass actualEmpleado;
-        PanelConsumoPage ctx;
 
         HttpClient clienteRegistro;
         string AndroidId;

@@ -23,19 +23,14 @@ namespace SistemaComedor.Pages
     {
         public ICommand ShowConfigCommand => new Command(OnShowConfig);
         System.Timers.Timer GetTimeClock = new System.Timers.Timer() { Enabled = true, Interval = timerclock };
-        string id_empleado = "";
-        string consumo_empleado = "";
         private int tiempo = 10;
 
         ObservableCollection<ConsumoObjectClass> ListaEmpleados;
         ObservableCollection<ConsumoObjectClass> ListaPanelConsumoEmpleados;
-        private static ObservableCollection<ConsumoObjectClass> ListaFaltantesImpresion;
-        private static ConsumoObjectClass EmpleadoMarcacion;
 
         System.Threading.Timer timerMarcaciones;
         System.Threading.Timer timerLista;
         int secuencial_transaccion = 0;
-        string image;
         int repeticion = 0;
         string AndroidId = "";
         private HttpClient clientMarca;
@@ -322,7 +317,6 @@ namespace SistemaComedor.Pages
             DependencyService.Get<IMessage>().SetFontSize();
           
             ListaPanelConsumoEmpleados = new ObservableCollection<ConsumoObjectClass>();
-            ListaFaltantesImpresion = new ObservableCollection<ConsumoObjectClass>();
 
             if (ListaPanelConsumoEmpleados.Count != 0)
             {
@@ -527,7 +521,7 @@ namespace SistemaComedor.Pages
                                             if (!DependencyService.Get<IOpenAppService>().ExistImage(ListaEmpleados[0].identificacion))
                                             {
                                                 ImprimirLogs("Descarga Imagen");
-                                                image = await GetImageAsync(ListaEmpleados[0].identificacion);
+                                                await GetImageAsync(ListaEmpleados[0].identificacion);
                                             }
 
                                         }
