@@ -44,8 +44,6 @@ namespace SistemaComedor.Droid
         private string pathLog = Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath + "/IXRIVO/d2ConsumoServer";
         private string pathMarc = Android.App.Application.Context.GetExternalFilesDir("").AbsolutePath;
 
-        private string FileNameConfig = "d2ComedorConfig.txt";
-        private string FileNameSocket = "d2ComedorSocket.txt";
         private string FileNameLog = "d2ComedorLog.txt";
         private string FilePrinterConf = "d2ComedorPrinterConf.txt";
 
