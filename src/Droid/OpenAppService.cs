@@ -803,31 +803,19 @@ namespace SistemaComedor.Droid
 
         /// <summary>
         /// This divides by 1024 at most twice. For example, 5,368,709,120 bytes gives 5120 (MB) and
-        /// 500 bytes gives 500 (bytes). The comma-grouped text is built but not returned.
+        /// 500 bytes gives 500 (bytes).
         /// </summary>
         public float formatSize(long size)
         {
             try
             {
-                string suffix = null;
                 if (size >= 1024)
                 {
-                    suffix = "KB";
                     size /= 1024;
                     if (size >= 1024)
                     {
-                        suffix = "MB";
                         size /= 1024;
                     }
-                }
-                System.Text.StringBuilder resultBuffer =
-                        new System.Text.StringBuilder(Long.ToString(size));
-
-                int commaOffset = resultBuffer.Length - 3;
-                while (commaOffset > 0)
-                {
-                    resultBuffer.Insert(commaOffset, ',');
-                    commaOffset -= 3;
                 }
 
                 return size;
