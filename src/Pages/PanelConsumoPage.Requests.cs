@@ -82,8 +82,8 @@ namespace SistemaComedor.Pages
                                 System.Net.Http.HttpContent DictionaryItems = new System.Net.Http.FormUrlEncodedContent(data);
                                 form.Add(DictionaryItems);
                                 ImprimirLogs("Inicio ListadoMarcacion ");
-                                // Only the url-encoded fields are posted. The multipart form that
-                                // wraps them is created and disposed but never sent.
+                                // Only the url-encoded fields are posted. The multipart form is never
+                                // sent; adding the fields to it gives them a form-data disposition.
                                 System.Net.Http.HttpResponseMessage result = await clientLista.PostAsync(uri, DictionaryItems);
                                 if (result.IsSuccessStatusCode)
                                 {

@@ -470,7 +470,7 @@ namespace SistemaComedor.Pages
 
                             ImprimirLogs("Inicio VerificarMarcacionConsumo ");
                             // Only the URL-encoded dictionary is posted. The multipart form is
-                            // built and disposed but never sent.
+                            // never sent; adding the dictionary to it gives it a form-data disposition.
                             HttpResponseMessage response = await clientMarca.PostAsync(myUri, DictionaryItems);
 
                             if (response.IsSuccessStatusCode)
