@@ -186,7 +186,7 @@ namespace SistemaComedor.Pages
 
                 // Without a network no request is made and the send counts as failed.
                 bool isNetworkActive = DependencyService.Get<IOpenAppService>().IsNetworkActive();
-                if (isNetworkActive == true)
+                if (isNetworkActive)
                 {
                     if (validUrl(PanelConsumoPage.urlServer))//validar url
                     {
@@ -352,7 +352,7 @@ namespace SistemaComedor.Pages
                 {
                     var option = await setOption(itemselectedPlato.id);
 
-                    if (option == true)
+                    if (option)
                     {
                         if (timerEspera != null)
                         {
@@ -445,7 +445,7 @@ namespace SistemaComedor.Pages
                 {
                     var option = await setOption(itemselectedPlato.id);
 
-                    if (option == true)
+                    if (option)
                     {
                         loadingEnviar.IsVisible = false;
                         lblenviar.IsVisible = true;
