@@ -78,7 +78,7 @@ namespace SistemaComedor.Droid
             {
 
                 DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                TimeSpan diff = (DateTime.UtcNow.Subtract(epoch));
+                TimeSpan diff = DateTime.UtcNow.Subtract(epoch);
                 long mil = (long)diff.TotalMilliseconds;
                 Android.Content.Intent mStartActivity = Android.App.Application.Context.PackageManager.GetLaunchIntentForPackage(MainActivity.Instance.PackageName);
                 int mPendingIntentId = 12345;

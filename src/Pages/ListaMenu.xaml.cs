@@ -219,7 +219,7 @@ namespace SistemaComedor.Pages
                             { "secuencial_transaccion", actualEmpleado.secuencial_transaccion.ToString() }
                         };
 
-                        IEnumerable<string> parameters_list = parameters.Select(kvp => kvp.Key + ": " + (kvp.Value).ToString());
+                        IEnumerable<string> parameters_list = parameters.Select(kvp => kvp.Key + ": " + kvp.Value.ToString());
                         Console.WriteLine("SistemaComedor {0}", "Parametros ->" + string.Join(",", parameters_list.ToArray()));
 
                         MultipartFormDataContent content = new MultipartFormDataContent();

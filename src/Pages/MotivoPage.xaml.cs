@@ -183,7 +183,7 @@ namespace SistemaComedor.Pages
             {
                 PanelConsumoPage.ImprimirLogs("-- Inicio Registrando Motivo ws");
                 // The start time is kept only to log how long the call took.
-                TimeSpan iniciows = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
+                TimeSpan iniciows = TimeSpan.Parse(DateTime.Now.ToString("HH\\:mm\\:ss\\.fff"));
 
                 bool isNetworkActive = DependencyService.Get<IOpenAppService>().IsNetworkActive();
                 if (isNetworkActive)
@@ -225,14 +225,14 @@ namespace SistemaComedor.Pages
                             if (!result.Equals("-1"))
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Respuesta RegistroOpcionCalificacion -> " + result);
-                                TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
+                                TimeSpan finws = TimeSpan.Parse(DateTime.Now.ToString("HH\\:mm\\:ss\\.fff"));
                                 TimeSpan elapsed = finws - iniciows;
                                 PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + elapsed.ToString("hh\\:mm\\:ss\\.fff"));
                             }
                             else
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion -> " + response.ReasonPhrase.ToString());
-                                TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
+                                TimeSpan finws = TimeSpan.Parse(DateTime.Now.ToString("HH\\:mm\\:ss\\.fff"));
                                 TimeSpan elapsed = finws - iniciows;
                                 PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + elapsed.ToString("hh\\:mm\\:ss\\.fff"));
                                 isOk = false;
@@ -241,7 +241,7 @@ namespace SistemaComedor.Pages
                         else
                         {
                             PanelConsumoPage.ImprimirLogs("-- Error RegistroOpcionCalificacion ->" + response.RequestMessage.ToString());
-                            TimeSpan finws = TimeSpan.Parse((DateTime.Now.ToString("HH\\:mm\\:ss\\.fff")));
+                            TimeSpan finws = TimeSpan.Parse(DateTime.Now.ToString("HH\\:mm\\:ss\\.fff"));
                             TimeSpan elapsed = finws - iniciows;
                             PanelConsumoPage.ImprimirLogs("-- Fin Registrando Motivo ws demora: " + elapsed.ToString("hh\\:mm\\:ss\\.fff"));
                             isOk = false;

@@ -114,7 +114,7 @@ namespace SistemaComedor.Pages
                                                     if (bandera_.Contains("\r"))
                                                     {
                                                         string[] valuetext = bandera_.Split('\r');
-                                                        ((NavigationPage)(Application.Current.MainPage)).BarBackgroundColor = getColorNavBar(valuetext[0]);
+                                                        ((NavigationPage)Application.Current.MainPage).BarBackgroundColor = getColorNavBar(valuetext[0]);
                                                         contentPageView.Background = getColorBackground(valuetext[0]);
                                                         if (valuetext[1].Contains("/"))
                                                         {
@@ -134,7 +134,7 @@ namespace SistemaComedor.Pages
                                                     }
                                                     else
                                                     {
-                                                        ((NavigationPage)(Application.Current.MainPage)).BarBackgroundColor = getColorNavBar(bandera_);
+                                                        ((NavigationPage)Application.Current.MainPage).BarBackgroundColor = getColorNavBar(bandera_);
                                                         contentPageView.Background = getColorBackground(bandera_);
                                                         subtitle.Text = bandera_;
                                                         lbltexto1.Text = "";
@@ -149,7 +149,7 @@ namespace SistemaComedor.Pages
                                                 // the out-of-hours style.
                                                 Device.BeginInvokeOnMainThread(() =>
                                                 {
-                                                    ((NavigationPage)(Application.Current.MainPage)).BarBackgroundColor = getColorNavBar("FUERA DE HORARIO");
+                                                    ((NavigationPage)Application.Current.MainPage).BarBackgroundColor = getColorNavBar("FUERA DE HORARIO");
                                                     contentPageView.Background = getColorBackground("FUERA DE HORARIO");
                                                     subtitle.Text = "FUERA DE HORARIO";
                                                 });
@@ -266,7 +266,7 @@ namespace SistemaComedor.Pages
                                 timerLista.Dispose();
                                 timerLista = new Timer(_ => {
                                     GetListaSucesiva();
-                                }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
+                                }, null, 1000 * TiempoConsulta, System.Threading.Timeout.Infinite);
                             }
                         }
                         else
@@ -279,7 +279,7 @@ namespace SistemaComedor.Pages
                             timerLista.Dispose();
                             timerLista = new Timer(_ => {
                                 GetListaSucesiva();
-                            }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
+                            }, null, 1000 * TiempoConsulta, System.Threading.Timeout.Infinite);
                         }
                         // After 1000 runs the retry counter is persisted and the app closes
                         // itself. GetReintentos reads it back for the next resource report.
@@ -305,7 +305,7 @@ namespace SistemaComedor.Pages
                         timerLista.Dispose();
                         timerLista = new Timer(_ => {
                             GetListaSucesiva();
-                        }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
+                        }, null, 1000 * TiempoConsulta, System.Threading.Timeout.Infinite);
                     }
                     catch (Exception ex)
                     {
@@ -315,7 +315,7 @@ namespace SistemaComedor.Pages
                         timerLista.Dispose();
                         timerLista = new Timer(_ => {
                             GetListaSucesiva();
-                        }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
+                        }, null, 1000 * TiempoConsulta, System.Threading.Timeout.Infinite);
                     }
                     finally
                     {
@@ -327,7 +327,7 @@ namespace SistemaComedor.Pages
                         timerLista.Dispose();
                         timerLista = new Timer(_ => {
                             GetListaSucesiva();
-                        }, null, (1000 * (TiempoConsulta)), System.Threading.Timeout.Infinite);
+                        }, null, 1000 * TiempoConsulta, System.Threading.Timeout.Infinite);
                     }
                 }
                 else

@@ -241,8 +241,8 @@ namespace SistemaComedor.Pages
                 {
                     // Each part is padded to two digits, e.g. 9 h 5 min 3 s shows as 09:05:03. The
                     // label is updated only while it is visible.
-                    var strH = (DateTime.Now.Hour.ToString()).PadLeft(2, '0');
-                    var strM = (DateTime.Now.Minute.ToString()).PadLeft(2, '0');
+                    var strH = DateTime.Now.Hour.ToString().PadLeft(2, '0');
+                    var strM = DateTime.Now.Minute.ToString().PadLeft(2, '0');
                     var strS = DateTime.Now.Second.ToString().PadLeft(2, '0');
                     var time = strH + ":" + strM + ":" + strS;
                     if (horaSistemaIcon.IsVisible)
@@ -408,8 +408,8 @@ namespace SistemaComedor.Pages
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    var strH = (DateTime.Now.Hour.ToString()).PadLeft(2, '0');
-                    var strM = (DateTime.Now.Minute.ToString()).PadLeft(2, '0');
+                    var strH = DateTime.Now.Hour.ToString().PadLeft(2, '0');
+                    var strM = DateTime.Now.Minute.ToString().PadLeft(2, '0');
                     var strS = DateTime.Now.Second.ToString().PadLeft(2, '0');
                     var time = strH + ":" + strM + ":" + strS;
                     if (horaSistemaIcon.IsVisible)
@@ -442,7 +442,7 @@ namespace SistemaComedor.Pages
                             Uri myUri = new Uri(string.Format(urlServer + URLAPI + "VerificarMarcacionConsumo", string.Empty));
                             // The date is sent as year-month-day, with month and day padded to two
                             // digits, e.g. month 3 and day 7 become "03" and "07".
-                            var date = DateTime.Now.Year.ToString() + "-" + (DateTime.Now.Month.ToString()).PadLeft(2, '0') + "-" + DateTime.Now.Day.ToString().PadLeft(2, '0');
+                            var date = DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString().PadLeft(2, '0') + "-" + DateTime.Now.Day.ToString().PadLeft(2, '0');
 
                             #region clientMarca config
                             var aux = new HttpClientHandler();

@@ -33,7 +33,7 @@ namespace SistemaComedor.Pages
                         // Fields are trimmed before joining, so the reloaded values lose
                         // surrounding whitespace. They are joined with the unit separator
                         // (U+001F), which no entry holds, so a comma in a field is kept.
-                        String connection = ($"{txtdirecc.Text.Trim()}\u001F{txtuser.Text.Trim()}\u001F{txtpass.Text.Trim()}\u001F{txtbbdd.Text.Trim()}");
+                        String connection = $"{txtdirecc.Text.Trim()}\u001F{txtuser.Text.Trim()}\u001F{txtpass.Text.Trim()}\u001F{txtbbdd.Text.Trim()}";
                         var encryptConnection = EncryptionHelper.Encrypt(connection);
                         DependencyService.Get<IOpenAppService>().SaveConnection(encryptConnection);
                         DependencyService.Get<IOpenAppService>().ToastMessage("Cadena de conexión guardada exitosamente!");
