@@ -22,7 +22,6 @@ namespace SistemaComedor.Pages
     public partial class PanelConsumoPage : ContentPage
     {
         public ICommand ShowConfigCommand => new Command(OnShowConfig);
-        System.Timers.Timer GetTimeClock = new System.Timers.Timer() { Enabled = true, Interval = timerclock };
         private int tiempo = 10;
 
         ObservableCollection<ConsumoObjectClass> ListaEmpleados;
@@ -50,7 +49,6 @@ namespace SistemaComedor.Pages
         public static string URLAPI = "/ServicioComedor.asmx/";
         public static string urlServer = "";
         public static string empresa = "";
-        static int timerclock = 1000;
         string id_dispositivo = "";
         string modeConfigDevice = "";
         int TiempoConsulta;
