@@ -22,7 +22,6 @@ namespace Java.Lang
     public static class Long
     {
         public static long ParseLong(string s) => long.Parse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture);
-        public static string ToString(long l) => l.ToString(CultureInfo.InvariantCulture);
     }
 
     public static class Character
