@@ -1,4 +1,3 @@
-using Android.Widget;
 using Rg.Plugins.Popup.Extensions;
 using SistemaComedor.Class;
 using SistemaComedor.Pages.CustomViews;
