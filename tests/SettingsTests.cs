@@ -246,7 +246,7 @@ namespace SistemaComedor.Tests
 
         static DialogModesPage OpenModes(Kiosk kiosk, ConfiguracionPage page)
         {
-            kiosk.Tap(kiosk.El<TapGestureRecognizer>(page, "clicSaveModeDsipositivo"));
+            kiosk.Tap(kiosk.El<TapGestureRecognizer>(page, "clicSaveModeDispositivo"));
             return kiosk.WaitPopup<DialogModesPage>();
         }
 

@@ -78,7 +78,7 @@ namespace SistemaComedor.Pages
                 {
                     BtnSaveDispositivos_Clicked(sender, e);
                 };
-                clicSaveModeDsipositivo.Tapped += (sender, e) =>
+                clicSaveModeDispositivo.Tapped += (sender, e) =>
                 {
                     BtnSaveModeConfig_Clicked(sender, e);
                 };
