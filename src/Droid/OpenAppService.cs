@@ -1380,11 +1380,11 @@ namespace SistemaComedor.Droid
             }
             else
             {
-                DateTime datad = DateTime.Now;
+                DateTime date = DateTime.Now;
                 var editor = preferences.Edit();
                 // The stamp is written in a fixed pattern, but it is read back with DateTime.Parse
                 // under the current culture.
-                editor.PutString("timetoliveRsc" + rsc, datad.ToString(@"yyyy-MM-dd HH\:mm\:ss\.fff"));
+                editor.PutString("timetoliveRsc" + rsc, date.ToString(@"yyyy-MM-dd HH\:mm\:ss\.fff"));
                 editor.Apply();
 
                 return Datos;

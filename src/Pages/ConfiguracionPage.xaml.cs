@@ -27,11 +27,11 @@ namespace SistemaComedor.Pages
             try
             {
                
-                String readedFile = DependencyService.Get<Class.Interfaces.IOpenAppService> ().ReadFile();
+                String configuracion = DependencyService.Get<Class.Interfaces.IOpenAppService> ().ReadFile();
                 // The stored record is pipe-separated as ids|logFlag|server|company. The ids are
                 // comma-separated inside the first field, and the flag is written as True or False
                 // when saving.
-                String[] line = readedFile.Split('|');
+                String[] line = configuracion.Split('|');
                 if (line.Length != 0)
                 {
                     String idResult=line[0].Trim();
@@ -137,7 +137,7 @@ namespace SistemaComedor.Pages
                     CommandParameter = j,
                     Style = Resources["imageStyle"] as Style,
                 };
-                StackLayout stacki = new StackLayout()
+                StackLayout chip = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,
@@ -158,7 +158,7 @@ namespace SistemaComedor.Pages
                                     },
                 };
                 frameInterno.Content =
-                        stacki;
+                        chip;
                 Grid.SetRow(frameInterno, rowPointer);
                 // Even positions go to column 0 and odd positions to column 1, so ids 0..3 fill
                 // two columns. rowPointer is never changed, so every chip is placed in row 0 of

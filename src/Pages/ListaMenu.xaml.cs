@@ -198,7 +198,7 @@ namespace SistemaComedor.Pages
                         // built below is zero-padded year-month-day hour:minute:second, so 7:05:09
                         // becomes "07:05:09".
                         DateTime hora_transaccion = TimeZoneInfo.ConvertTimeFromUtc(actualEmpleado.fecha_hora_s, TimeZoneInfo.Local);
-                        string fechaTrasaccion = hora_transaccion.Year.ToString() + "-" +
+                        string fechaTransaccion = hora_transaccion.Year.ToString() + "-" +
                             hora_transaccion.Month.ToString().PadLeft(2, '0') + "-" +
                             hora_transaccion.Day.ToString().PadLeft(2, '0') + " " +
                             hora_transaccion.Hour.ToString().PadLeft(2, '0') + ":" +
@@ -212,7 +212,7 @@ namespace SistemaComedor.Pages
                         Dictionary<string, string> parameters = new Dictionary<string, string>
                         {
                             { "empresa", PanelConsumoPage.empresa },
-                            { "fecha", fechaTrasaccion },
+                            { "fecha", fechaTransaccion },
                             { "idMovil", AndroidId },
                             { "usuario", actualEmpleado.id_emp},
                             { "opcion", option },

@@ -473,10 +473,10 @@ namespace SistemaComedor.Pages
 
                             if (response.IsSuccessStatusCode)
                             {
-                                var response2 = await response.Content.ReadAsStringAsync();
+                                var responseBody = await response.Content.ReadAsStringAsync();
                                 // Rows whose id_emp is "0" are dropped, so a response that holds
                                 // only those rows leaves an empty list, and the sequence resets.
-                                var result = JsonConvert.DeserializeObject<ObservableCollection<ConsumoObjectClass>>(response2).Where(w => !w.id_emp.Equals("0"));
+                                var result = JsonConvert.DeserializeObject<ObservableCollection<ConsumoObjectClass>>(responseBody).Where(w => !w.id_emp.Equals("0"));
                                 ObservableCollection<ConsumoObjectClass> request = new ObservableCollection<ConsumoObjectClass>();
 
                                 foreach (var item in result)
@@ -486,7 +486,7 @@ namespace SistemaComedor.Pages
 
                                 ListaEmpleados = request;
 
-                                ImprimirLogs("VerificarMarcacionConsumo INICIADO:" + iniciado + " | Response:" + response2);
+                                ImprimirLogs("VerificarMarcacionConsumo INICIADO:" + iniciado + " | Response:" + responseBody);
                             }
                             else
                             {

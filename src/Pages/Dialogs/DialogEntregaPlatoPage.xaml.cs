@@ -207,7 +207,7 @@ namespace SistemaComedor.Pages.Dialogs
                 PanelConsumoPage.ImprimirLogs("-- Inicio actualizando estado consumo ws");
                 // The time is formatted with HH, the 24-hour clock, so only a request that crosses
                 // midnight yields a negative elapsed time in the log.
-                TimeSpan _now = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
+                TimeSpan start_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
                 bool isNetworkActive = DependencyService.Get<IOpenAppService>().IsNetworkActive();
                 // With no network, no request is made and false is returned, so the dialog stays
                 // open for a retry.
@@ -256,15 +256,15 @@ namespace SistemaComedor.Pages.Dialogs
                             if (!dataString.Equals("-1"))
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Respuesta ActualizaEstadoConsumo -> " + dataString);
-                                TimeSpan _now2 = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
-                                var tiempoProceso = _now2 - _now;
+                                TimeSpan end_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
+                                var tiempoProceso = end_time - start_time;
                                 PanelConsumoPage.ImprimirLogs("-- Fin actualizando estado consumo ws demora: " + tiempoProceso.ToString(@"hh\:mm\:ss\.fff"));
                             }
                             else
                             {
                                 PanelConsumoPage.ImprimirLogs("-- Error ActualizaEstadoConsumo -> " + response.RequestMessage.ToString());
-                                TimeSpan _now2 = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
-                                var tiempoProceso = _now2 - _now;
+                                TimeSpan end_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
+                                var tiempoProceso = end_time - start_time;
                                 PanelConsumoPage.ImprimirLogs("-- Fin actualizando estado consumo ws demora: " + tiempoProceso.ToString(@"hh\:mm\:ss\.fff"));
                                 isOk = false;
                             }
@@ -272,8 +272,8 @@ namespace SistemaComedor.Pages.Dialogs
                         }
                         else
                         {
-                            TimeSpan _now2 = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
-                            var tiempoProceso = _now2 - _now;
+                            TimeSpan end_time = TimeSpan.Parse(DateTime.Now.ToString(@"HH\:mm\:ss\.fff"));
+                            var tiempoProceso = end_time - start_time;
                             PanelConsumoPage.ImprimirLogs("-- Fin actualizando estado consumo ws demora: " + tiempoProceso.ToString(@"hh\:mm\:ss\.fff") + " --E-- " + response.RequestMessage.ToString());
                             isOk = false;
                         }
